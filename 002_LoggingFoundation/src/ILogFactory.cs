@@ -1,0 +1,7 @@
+namespace LoggingFoundation
+{
+    public interface ILogFactory
+    {
+        ILog GetLogger(string name);
+    }
+}

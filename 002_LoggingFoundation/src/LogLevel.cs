@@ -1,0 +1,11 @@
+namespace LoggingFoundation
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Warn,
+        Error,
+        Fatal,
+    }
+}

@@ -1,0 +1,15 @@
+namespace DaltaFen.Facet.AdapterInterface.ActionLogging
+{
+    public interface ILoggableAction
+    {
+        string Source
+        {
+            get;
+        }
+
+        string Message
+        {
+            get;
+        }
+    }
+}

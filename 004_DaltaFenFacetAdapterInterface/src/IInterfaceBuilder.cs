@@ -1,0 +1,9 @@
+namespace DaltaFen.Facet.AdapterInterface
+{
+    using System.Xml;
+
+    public interface IInterfaceBuilder
+    {
+        InterfaceDeserializationResult Deserialize(XmlElement interfaceNode);
+    }
+}

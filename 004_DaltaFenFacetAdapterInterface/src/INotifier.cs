@@ -1,0 +1,7 @@
+namespace DaltaFen.Facet.AdapterInterface
+{
+    public interface INotifier
+    {
+        void ShowNotification(string header, string message);
+    }
+}

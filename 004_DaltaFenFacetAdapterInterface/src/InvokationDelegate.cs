@@ -1,0 +1,4 @@
+namespace DaltaFen.Facet.AdapterInterface
+{
+    public delegate void InvokationDelegate();
+}

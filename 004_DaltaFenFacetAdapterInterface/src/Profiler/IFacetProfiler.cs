@@ -1,0 +1,9 @@
+namespace DaltaFen.Facet.AdapterInterface.Profiler
+{
+    using System;
+
+    public interface IFacetProfiler : IDisposable
+    {
+        IDisposable Substep(string name);
+    }
+}

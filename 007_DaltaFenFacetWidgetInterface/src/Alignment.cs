@@ -1,0 +1,9 @@
+namespace DaltaFen.Facet.WidgetInterface
+{
+    public enum Alignment
+    {
+        Left = 0,
+        Center,
+        Right
+    }
+}

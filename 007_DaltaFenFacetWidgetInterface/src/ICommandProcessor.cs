@@ -1,0 +1,7 @@
+namespace DaltaFen.Facet.WidgetInterface
+{
+    public interface ICommandProcessor
+    {
+        bool ProcessCommand(string cmd);
+    }
+}

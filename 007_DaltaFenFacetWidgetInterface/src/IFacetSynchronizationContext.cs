@@ -1,0 +1,9 @@
+using System;
+
+namespace DaltaFen.Facet.WidgetInterface
+{
+    public interface IFacetSynchronizationContext
+    {
+        void Post(Action action);
+    }
+}

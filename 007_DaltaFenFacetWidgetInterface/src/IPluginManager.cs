@@ -1,0 +1,9 @@
+using System;
+
+namespace DaltaFen.Facet.WidgetInterface
+{
+    public interface IPluginManager
+    {
+        Type[] GetTypes(Type requiredType, Type[] constructorArgs, params string[] assemblySearchPattern);
+    }
+}

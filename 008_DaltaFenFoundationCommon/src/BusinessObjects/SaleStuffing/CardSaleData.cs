@@ -1,0 +1,42 @@
+using System;
+using System.Xml.Serialization;
+
+namespace DaltaFen.Foundation.Common.BusinessObjects.SaleStuffing
+{
+	/// <summary>
+	/// Данные продажи для карт 
+	/// </summary>
+	[Serializable]
+	public class CardSaleData
+	{
+		/// <summary>
+		/// Идентификатор карты
+		/// </summary>
+		[XmlElement]
+		public string CardId { get; set; }
+
+		/// <summary>
+		/// Тип карты (MifareClassic/MifareUltralight, EMV и т.д.)
+		/// </summary>
+		[XmlElement]
+		public string CardType { get; set; }
+
+		/// <summary>
+		/// Стоимость провозной способности
+		/// </summary>
+		[XmlElement]
+		public Money SaleSum { get; set; }
+
+		/// <summary>
+		/// Величина пополнения
+		/// </summary>
+		[XmlElement]
+		public Money IncrementSum { get; set; }
+
+		/// <summary>
+		/// Баланс карты
+		/// </summary>
+		[XmlElement]
+		public Money Balance { get; set; }
+	}
+}

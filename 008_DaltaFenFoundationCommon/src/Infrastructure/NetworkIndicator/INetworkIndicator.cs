@@ -1,0 +1,7 @@
+namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
+{
+    public interface INetworkIndicator
+    {
+        bool IsNetworkAvailable();
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Threading;
+
+namespace DaltaFen.Foundation.EventScheduler20
+{
+    public class ActionPlanner : IActionPlanner
+    {
+        private Timer timer;
+        private Action action;
+        private readonly object syncObj = new object();
+        
+        public void PlanAction(Action action, int interval)
+        {
+            lock (syncObj)
+            {
+                this.action = action;
+
+                if (timer == null)
+                {
+                    timer = new Timer(OnTimer, null, interval, -1);
+                }
+                else
+                {
+                    timer.Change(interval, -1);
+                }
+            }
+        }
+
+        public void Stop()
+        {
+            lock (syncObj)
+            {
+                if (timer != null)
+                    timer.Dispose();
+                
+                timer = null;
+            }
+        }
+
+        private void OnTimer(object state)
+        {
+            lock (syncObj)
+            {
+                var current = action;
+                action = null;
+
+                if (current != null)
+                    current();
+            }
+        }
+    }
+}

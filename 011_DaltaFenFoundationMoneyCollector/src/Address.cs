@@ -1,0 +1,7 @@
+namespace DaltaFen.Foundation.MoneyCollectorInterface
+{
+    public class Address
+    {
+        public const string MoneyCollectorMetaKey = "MoneyCollectorType";
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Forms;
+
+namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
+{
+    public class ActionBinder<TModel>
+    {
+        public Func<TModel, Action> Action { get; private set; }
+        public ControlBinder<TModel> Binder { get; private set; }
+        public DataBindings Bindings { get; private set; }
+
+        public ActionBinder(Func<TModel, Action> action, ControlBinder<TModel> binder, DataBindings bindings)
+        {
+            Action = action;
+            Binder = binder;
+            Bindings = bindings;
+        }
+
+        public ControlBinder<TModel> ToClickOf(Button button)
+        {
+            var b = new ButtonClickBinding<TModel>(button, Action, Binder.Model);
+            return Bind(b);
+        }
+
+        public ControlBinder<TModel> ToClickOf(LinkLabel button)
+        {
+            var b = new LinkButtonClickBinding<TModel>(button, Action, Binder.Model);
+            return Bind(b);
+        }
+
+        private ControlBinder<TModel> Bind(IControlBinding propertyBinder)
+        {
+            propertyBinder.Bind();
+            Bindings.AddBinding(propertyBinder);
+            return Binder;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
+{
+    public interface IControlBinding : IDisposable
+    {
+        void Bind();
+    }
+}

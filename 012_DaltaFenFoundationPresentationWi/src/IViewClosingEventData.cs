@@ -1,0 +1,7 @@
+namespace DaltaFen.Foundation.Presentation.WinForms
+{
+    public interface IViewClosingEventData
+    {
+        bool Cancel { get; set; }
+    }
+}

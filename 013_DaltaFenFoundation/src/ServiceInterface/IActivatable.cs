@@ -1,0 +1,4 @@
+namespace DaltaFen.Foundation.ServiceInterface
+{
+    public delegate void ErrorHandler(ErrorDescription error);
+}

@@ -1,0 +1,20 @@
+namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
+{
+    public class SetLeftIndentationCommand : PdsCommand
+    {
+        public SetLeftIndentationCommand(byte value) :
+            base(0x14, new[] {value}) //20
+        {
+        }
+
+        public SetLeftIndentationCommand(PdsCommand command) :
+            base(command.GetCommandCode(), command.GetCommandData())
+        {
+        }
+
+        public byte GetIndantationValue()
+        {
+            return commandData[0];
+        }
+    }
+}

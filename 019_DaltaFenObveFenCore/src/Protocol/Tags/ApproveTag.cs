@@ -1,0 +1,29 @@
+using System;
+using System.Text;
+
+namespace DaltaFen.ObveFen.Core.Protocol.Tags
+{
+    public class ApproveTag : Tag
+    {
+        public ApproveTag(Tag tag)
+            : base(tag)
+        {
+        }
+
+        public string GetResponseCode()
+        {
+            byte[] val = GetTagBody();
+            string code = Encoding.ASCII.GetString(val);
+            return code;
+        }
+        public override string GetStringValue()
+        {
+            return GetResponseCode();
+        }
+
+        public override String ToMessage()
+        {
+            return string.Format("Tag: {0}, {1}", GetTagNumber(), GetResponseCode());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DaltaFen.ObveFen.Core.Protocol.Tags {
+    /** Интерфейс фабрики тегов. */
+    public interface ITagFactory {
+        /** Создать тег. */
+        Tag CreateCastomTag(Tag tag);
+
+        /** Проверить тэг на содержание. */
+        bool IsContainTag(TagNumber tagNumber);
+    }
+}
