@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Castle.Core.Interceptor;
 using Castle.DynamicProxy;
 using System.Linq.Expressions;
 using System;
@@ -19,6 +18,7 @@ namespace DaltaFen.ServiceBroker
             var implementationName = "CastleGenerated.DynamicProxies.Module";
 
             var proxyBuilder = new DefaultProxyBuilder(new ModuleScope(
+                                                           false,
                                                            false,
                                                            interfaceName,
                                                            implementationName,

@@ -32,8 +32,8 @@ namespace DaltaFen.Foundation.Common.Infrastructure.EventAggregator
             handler1 = new DelegatingEventHandler<TEvent1>(Handle1);
             handler2 = new DelegatingEventHandler<TEvent2>(Handle2);
 
-            this.eventPublisher.Register<TEvent1>(handler1);
-            this.eventPublisher.Register<TEvent2>(handler2);
+            this.eventPublisher.Register(handler1);
+            this.eventPublisher.Register(handler2);
         }
         
         public void Handle1(TEvent1 e)

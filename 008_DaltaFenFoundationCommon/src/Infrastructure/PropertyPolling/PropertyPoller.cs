@@ -5,6 +5,8 @@ using LoggingFoundation;
 
 namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
 {
+    public delegate void PropertyValueChangedHandler(object sender, SimpleEvent e);
+
     internal class ObjectPropertyReadingFailure
     {
         private static ObjectPropertyReadingFailure value;

@@ -1,0 +1,9 @@
+using DaltaFen.Foundation.Common.Infrastructure.Dbus;
+
+namespace DaltaFen.Foundation.SuspendableServiceInterface
+{
+    [DaltaFenInterface(typeof(ISuspendable))]
+    public interface ISuspendable
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DaltaFen.ObveFen.Interface
+{
+	public interface IStorableEvent
+	{
+	}
+}
