@@ -128,7 +128,7 @@ namespace Terminal
             string amount = request.Text(0x04) ?? "0";
             if (declineAmount != null && declineAmount == amount)
             {
-                return Echo(request, id).Add(0x9B, "05").Add(0x9D, TerminalId);
+                return Echo(request, id).Add(0x9B, "TO").Add(0x9D, TerminalId);
             }
             int n = Interlocked.Increment(ref operationCounter);
             string invoice = (n % 1000000).ToString("D6");
