@@ -184,7 +184,7 @@ namespace DaltaFen.Foundation.Common.Storage
                     this.SaveEntity(null, this.currentIdentifier);
                 }
 
-                this.Count = objects.Count;
+                this.Count = objects.Count(x => x.Value != null);
             }
         }
 
