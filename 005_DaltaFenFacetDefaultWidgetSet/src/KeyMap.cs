@@ -206,4 +206,19 @@ namespace DaltaFen.Facet.DefaultWidgetSet
             }, new Fact(canEnterSymbol, () => canEnterSymbol.Value));
         }
     }
+
+    public class ChangeLayout : KeyAction
+    {
+        public string Layout { get; set; }
+
+        public override ICommand ToButton(
+            Action<string> symbolPressed, Observable<bool> canEnterSymbol,
+            Action backspacePressed, Action clearPressed, Action<string> layoutChanged)
+        {
+            return new DelegatingCommand(() =>
+            {
+                layoutChanged(Layout);
+            });
+        }
+    }
 }

@@ -19,17 +19,17 @@ namespace DaltaFen.Facet.DefaultWidgetSet
         {
             // Raising ClickEvent on the inner button named "btn" runs its Click handlers as a real
             // press would.
-            Button button = TreeHelper.FindChild<Button>((Grid)pb.Content, "btn");
-            button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            System.Windows.Controls.Button button = TreeHelper.FindChild<System.Windows.Controls.Button>((Grid)pb.Content, "btn");
+            button.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Button.ClickEvent));
         }
         public static void PerformCommand(this PressableButton pb)
         {
-            Button button = TreeHelper.FindChild<Button>((Grid)pb.Content, "btn");
+            System.Windows.Controls.Button button = TreeHelper.FindChild<System.Windows.Controls.Button>((Grid)pb.Content, "btn");
             button.Command.Execute(null);
         }
         public static void PerformCommand2(this PressableButton pb)
         {
-            Button button = TreeHelper.FindChild<Button>((Grid)pb.Content, "btn2");
+            System.Windows.Controls.Button button = TreeHelper.FindChild<System.Windows.Controls.Button>((Grid)pb.Content, "btn2");
             button.Command.Execute(null);
         }
     }

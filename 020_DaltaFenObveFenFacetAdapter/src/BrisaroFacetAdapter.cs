@@ -99,7 +99,7 @@ namespace DaltaFen.ObveFen.FacetAdapter
             if (!int.TryParse(nbPaymentSum.Text, out sum))
                 log.WarnFormat("Ошибка преобразования значения поля nbPaymentSum.Text {0} в число. ", nbPaymentSum.Text);
                 
-            return new Money(Money.CurrencyCodes.Rur, sum*100);
+            return new Money(Money.CurrencyCodes.RUR, sum*100);
         }
 
         public void CancelClick(object sender)

@@ -2,7 +2,7 @@
  * Runs a command only after the IsNotNull check passes and CanExecute allows the parameter;
  * otherwise the call does nothing.
  */
-using System.CommonDslExtensions;
+using System;
 using System.Windows.Input;
 
 namespace DaltaFen.Facet.Shared.Utils

@@ -1,0 +1,4 @@
+// TextBox.cs imports this namespace but uses nothing from it.
+namespace DaltaFen.Facet.DefaultWidgetSet.Extensions
+{
+}
