@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using DaltaFen.Foundation.Common.Exceptions;
 using DaltaFen.Foundation.Common.Infrastructure;
 using DaltaFen.Foundation.Common.Util;
 using DaltaFen.Foundation.Common.Utils;
@@ -355,6 +354,14 @@ namespace DaltaFen.ObveFen.Core
             {
                 OnRequestDeposit(GetCurrentDeposit());
             });
+        }
+
+        /// <summary>
+        /// Карточный платеж фиксируется сам по ответу терминала (OnCommitDeposit), поэтому здесь только протоколируется вызов.
+        /// </summary>
+        public void CommitDeposit()
+        {
+            log.Debug($"Входное воздействие: {MethodBase.GetCurrentMethod()}");
         }
 
         public void CancelDeposit()

@@ -2,7 +2,7 @@ using DaltaFen.Foundation.CardAcceptorInterface;
 using DaltaFen.Foundation.Common;
 using DaltaFen.Foundation.Common.Infrastructure;
 using DaltaFen.Foundation.ServiceInterface;
-using DaltaFen.Foundation.Storage;
+using DaltaFen.Foundation.Common.Storage;
 using DaltaFen.ObveFen.Core.Controller;
 
 namespace DaltaFen.ObveFen.Core

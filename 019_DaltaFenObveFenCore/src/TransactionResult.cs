@@ -4,6 +4,7 @@ namespace DaltaFen.ObveFen.Core {
         /// Транзакция выполнена.
         /// </summary>
         Accepted = 0,
+        Success = Accepted,
 
         /// <summary>
         /// Транзакция отказана, на основании текущих установок приемник считает такую транзакцию запрещенной.

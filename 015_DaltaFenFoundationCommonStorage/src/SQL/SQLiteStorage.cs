@@ -71,7 +71,7 @@ namespace DaltaFen.Foundation.Common.Storage.SQL
 
         private int SelectCurrentId(SQLite.SQLiteConnection connection)
         {
-            int? id = connection.Max<PersistableItem, int?>(x => x.Id);
+            int? id = connection.ExecuteScalar<int?>("select max(Id) from Items");
             var noItems = !id.HasValue;
             return noItems ? -1 : id.GetValueOrDefault();
         }
@@ -173,7 +173,7 @@ namespace DaltaFen.Foundation.Common.Storage.SQL
             }
         }
 
-        [Alias("Items")]
+        [Table("Items")]
         public class PersistableItem
         {
             public readonly static Encoding Encoding = Encoding.Unicode;

@@ -457,7 +457,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 
 		MessageFrame ReadReceiveData()
 		{
-			return MessageFrame.Parse(bytes: ReadResponse(), tagFactory: tagFactory);
+			return MessageFrame.Parse(frameData: ReadResponse(), tagFactory: tagFactory);
 		}
 
 		void CheckResponse(MessageFrame frame, Action<TransactionInfo> callbackAction)

@@ -4,7 +4,6 @@ using DaltaFen.ObveFen.Core.Protocol.Constants;
 using DaltaFen.ObveFen.Core.Protocol.PdsFormatter;
 using DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands;
 using DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter;
-using DaltaFen.ObveFen.Core.Protocol.XmlFormatter;
 
 namespace DaltaFen.ObveFen.Core.Controller
 {

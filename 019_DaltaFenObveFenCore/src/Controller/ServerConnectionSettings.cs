@@ -2,7 +2,6 @@ using DaltaFen.ObveFen.Core.Controller;
 using DaltaFen.ObveFen.Core.Protocol;
 using DaltaFen.ObveFen.Core.Protocol.Constants;
 using DaltaFen.ObveFen.Core.Protocol.PdsFormatter;
-using DaltaFen.ObveFen.Core.Protocol.XmlFormatter;
 
 namespace DaltaFen.ObveFen.Core.Controller
 {

@@ -301,7 +301,7 @@ namespace DaltaFen.ObveFen.Core.Protocol
         
         public long GetServerStatusId()
         {
-            Tag tag = GetTag(TagNumber.ServerStatusIdCodeMessage);
+            Tag tag = GetTag(TagNumber.ServerStatusId);
             if (tag == null)
             {
                 return -1;
@@ -334,18 +334,18 @@ namespace DaltaFen.ObveFen.Core.Protocol
 
         public Money GetAcceptedSum()
         {
-            Tag tag = GetTag(TagNumber.ReceiptTransaccionAmount);
+            Tag tag = GetTag(TagNumber.OutTransactionAmount);
             if (tag == null)
             {
                 return new Money();
             }
             TransactionAmountTag amountTag = new TransactionAmountTag(tag);
-            Money m = new Money(Money.CurrencyCodes.RussianRouble, amountTag.GetAmount());
+            Money m = new Money(Money.CurrencyCodes.RUR, amountTag.GetAmount());
             return m;
         }
         public long GetReceiptNumber()
         {
-            Tag tag = GetTag(TagNumber.ReceiptNumber);
+            Tag tag = GetTag(TagNumber.OutInvoiceNumber);
             if (tag == null)
             {
                 return -1;
@@ -438,7 +438,7 @@ namespace DaltaFen.ObveFen.Core.Protocol
             {
                 return string.Empty;
             }
-            CastomTag castomTag = tagFactory.CreateCastomTag(t);
+            Tag castomTag = tagFactory.CreateCastomTag(t);
             return castomTag.GetStringValue();
         }
 

@@ -1,5 +1,5 @@
 using System;
-using DaltaFen.Foundation.Storage;
+using DaltaFen.Foundation.Common.Storage;
 
 
 namespace DaltaFen.ObveFen.Core.Storage

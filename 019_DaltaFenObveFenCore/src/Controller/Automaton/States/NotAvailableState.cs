@@ -1,3 +1,4 @@
+using System;
 using DaltaFen.Foundation.StateMachine;
 using DaltaFen.ObveFen.Core.Controller.Automaton.Events;
 using DaltaFen.ObveFen.Core.Storage;

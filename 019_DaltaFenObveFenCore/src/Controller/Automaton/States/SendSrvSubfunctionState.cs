@@ -25,7 +25,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
         {
             lock (syncObj)
             {
-                if (sharedData.CurrentSrvFunction == SrvSubfunction.Default)
+                if (sharedData.CurrentSrvFunction == SrvSubfunction.Empty)
                     sharedData.CurrentSrvFunction = SrvSubfunction.PinPadTest;
 
                 AsyncRunner.Run(() => cardAcceptorController.SendSrvFunction(sharedData.CurrentSrvFunction));

@@ -63,7 +63,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
 
         public override string ToXmlString()
         {
-            return string.Format("<line fontSize=\"{0}\">{1}</line>\\n", fontSize, GetCollumns());
+            return string.Format("<line fontSize=\"{0}\">{1}</line>\n", fontSize, GetCollumns());
         }
 
         private string GetCollumns()
