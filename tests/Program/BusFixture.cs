@@ -5,24 +5,33 @@ using System.IO;
 using System.Threading;
 using Xunit;
 
+// Tests on the private bus share fixed bus names, so the run is sequential.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DaltaFen.Tests.Program
 {
-    [CollectionDefinition("Bus")]
-    public class BusCollection : ICollectionFixture<BusFixture>
-    {
-    }
-
     /// <summary>
-    /// A private dbus-daemon with the broker stand-in on it; this test process's bus connection points at it.
+    /// A private dbus-daemon with the broker and printer stand-ins on it, shared by the test run; this test
+    /// process's bus connection points at it.
     /// </summary>
     public class BusFixture : IDisposable
     {
+        private static readonly Lazy<BusFixture> shared = new Lazy<BusFixture>(() => new BusFixture());
+        public static BusFixture Shared
+        {
+            get { return shared.Value; }
+        }
+
+        public readonly string ReceiptFile = Path.Combine(Path.GetTempPath(), "receipts-" + Guid.NewGuid().ToString("N") + ".txt");
+        public Process Printer;
+
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
         private readonly List<Process> processes = new List<Process>();
         private readonly int daemonPid;
 
-        public BusFixture()
+        private BusFixture()
         {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Dispose();
             var daemon = Process.Start(new ProcessStartInfo("dbus-daemon", "--session --fork --print-address=1 --print-pid=1")
                                            { UseShellExecute = false, RedirectStandardOutput = true });
             var address = daemon.StandardOutput.ReadLine();
@@ -30,6 +39,12 @@ namespace DaltaFen.Tests.Program
             daemon.WaitForExit();
             Environment.SetEnvironmentVariable("DBUS_SESSION_BUS_ADDRESS", address);
             Start(Stub("ServiceBroker"), "", "ready");
+            StartPrinter();
+        }
+
+        public void StartPrinter(IDictionary<string, string> env = null)
+        {
+            Printer = Start(Stub("FiscalPrinter"), "\"" + ReceiptFile + "\"", "ready", env);
         }
 
         public static string Stub(string name)
