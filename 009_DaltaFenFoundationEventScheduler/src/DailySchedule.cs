@@ -50,7 +50,8 @@ namespace DaltaFen.Foundation.EventScheduler20
                 x => x.AddDays(1),
                 daysParser.IsEnabled);
 
-            if (!daysParser.IsEnabled(EventTime))
+            // A time already past today waits for the next enabled day instead of firing at once.
+            if (!daysParser.IsEnabled(EventTime) || EventTime < now)
                 UpdateEventTime();
         }
 

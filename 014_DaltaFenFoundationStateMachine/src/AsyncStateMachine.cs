@@ -162,7 +162,10 @@ namespace DaltaFen.Foundation.StateMachine
 						}
 						
 						log.DebugFormat("Переход в {0}", exceptionStateDescription.Name);
-						var defaultEdge = exceptionStateDescription.OnException(ex.GetType());
+						// A plain description gives no default edge, so the machine then moves straight to it; either
+						// way the edge leaves the failing state, so that state's OnExit runs.
+						var defaultEdge = exceptionStateDescription.OnException(ex.GetType()) ?? new Edge(currentStateDescription, exceptionStateDescription);
+						defaultEdge.Source = currentStateDescription;
 						Process(defaultEdge);
 					}
 				}

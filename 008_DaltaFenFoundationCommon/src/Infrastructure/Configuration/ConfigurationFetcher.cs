@@ -142,8 +142,11 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
 			try
 			{
 				// The section's XML text is deserialized with ConfigSectionHandler.ReadFrom,
-				// rather than used as the section object the configuration system built.
-				return ConfigSectionHandler<T>.ReadFrom(section.SectionInformation.GetRawXml());
+				// rather than used as the section object the configuration system built. Mono's
+				// GetRawXml gives null for a section read from the file, so the element is then
+				// taken from the file itself.
+				string xml = section.SectionInformation.GetRawXml() ?? ReadSectionXml(configuration.FilePath, sectionName);
+				return ConfigSectionHandler<T>.ReadFrom(xml);
 			}
 			catch(Exception ex)
 			{
@@ -151,6 +154,13 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
 				// keeps the original exception as the inner one and states the section's name.
 				throw new CustomConfigurationException(ex, sectionName);
 			}
+		}
+
+		private static string ReadSectionXml(string filePath, string sectionName)
+		{
+			var document = new System.Xml.XmlDocument();
+			document.Load(filePath);
+			return document.SelectSingleNode("/configuration/" + sectionName).OuterXml;
 		}
 	}
 }
