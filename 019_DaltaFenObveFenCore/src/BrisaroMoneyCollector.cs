@@ -279,6 +279,8 @@ namespace DaltaFen.ObveFen.Core
         public void Start()
         {
             log.Debug("StartBrisaroPaymentDevice service");
+            // the controller enters its initial state (terminal connection) before the printer's interest can reach it
+            controller.Start();
 
             moneyCollectorPublisher = new Publisher();
 
@@ -321,7 +323,6 @@ namespace DaltaFen.ObveFen.Core
             contextPublisher.Available = true;
             
             serviceMenuPublisher.RunIterations();
-            controller.Start();
         }
 
         #region ICardAcceptor15 implementation

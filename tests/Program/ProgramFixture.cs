@@ -56,8 +56,9 @@ namespace DaltaFen.Tests.Program
                                                    }, RunDir);
 
             var publisher = new Publisher();
-            MoneyCollector = publisher.GetService<IMoneyCollector>(MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
-            WaitFor(() => MoneyCollector.GetServiceName() == "BrisaroCardAcceptor", 60);
+            IMoneyCollector moneyCollector = null;
+            WaitFor(() => (moneyCollector = publisher.GetService<IMoneyCollector>(MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector")) != null, 60);
+            MoneyCollector = moneyCollector;
             CardAcceptor = publisher.GetService<ICardAcceptor>(MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
             ServiceMenu = publisher.GetService<IServiceMenu>("DaltaFen.BrisaroMoneyCollector.ServiceMenu", "/DaltaFen/BrisaroMoneyCollector/ServiceMenu");
             Presenter = publisher.GetService<IBrisaroPresenter>("DaltaFen.BrisaroMoneyCollector.BrisaroPresenter", "/DaltaFen/BrisaroMoneyCollector/BrisaroPresenter");
@@ -156,7 +157,6 @@ namespace DaltaFen.Tests.Program
             BusFixture.Stop(terminal);
         }
     }
-}
 
     [CollectionDefinition("Permanent program")]
     public class PermanentProgramCollection : ICollectionFixture<PermanentProgram>
@@ -170,3 +170,4 @@ namespace DaltaFen.Tests.Program
         {
         }
     }
+}
