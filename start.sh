@@ -25,5 +25,6 @@ mono "$ROOT/stubs/Terminal/bin/Debug/Terminal.exe" "$PORT" logs/terminal.log > l
 wait_line logs/printer.out "ready"
 wait_line logs/terminal.out "ready"
 
-env "Product.ConfigsPath=$RUN_DIR/config" "Product.LogsPath=$RUN_DIR/logs" "Product.DataPath=$RUN_DIR/data" \
-    xvfb-run -a mono "$CLI/DaltaFen.ObveFen.Cli.exe"
+# the Product.* names hold dots, which /bin/sh (xvfb-run) drops, so env sets them inside it
+xvfb-run -a env "Product.ConfigsPath=$RUN_DIR/config" "Product.LogsPath=$RUN_DIR/logs" "Product.DataPath=$RUN_DIR/data" \
+    mono "$CLI/DaltaFen.ObveFen.Cli.exe"
