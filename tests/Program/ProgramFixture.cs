@@ -170,4 +170,29 @@ namespace DaltaFen.Tests.Program
         {
         }
     }
+
+    [CollectionDefinition("Failing close-day program")]
+    public class FailingCloseDayCollection : ICollectionFixture<FailingCloseDayProgram>
+    {
+    }
+
+    /// <summary>A terminal that refuses CloseDayShift, a 5-s revise retry, and a store holding a session left Requested.</summary>
+    public class FailingCloseDayProgram : ProgramFixture
+    {
+        public FailingCloseDayProgram()
+            : base(true, "<RepeatReviseTimeout>5000</RepeatReviseTimeout><SessionManagerStorageFileName>" + ZombieStore() + "</SessionManagerStorageFileName>",
+                   new Dictionary<string, string> { { "TERMINAL_FAIL_SRV_CLOSEDAY", "1" } })
+        {
+        }
+
+        private static string ZombieStore()
+        {
+            var file = Path.GetTempFileName();
+            var manager = new DaltaFen.ObveFen.Core.Storage.SessionManager(file);
+            var id = manager.OpenSession();
+            manager.AddTransactionInfo(new DaltaFen.ObveFen.Core.TransactionInfo { AutorizationId = "A00077", InvoiceNumber = "000077" });
+            manager.UpdateSessionState(id, DaltaFen.ObveFen.Core.Storage.SessionState.Requested);
+            return file;
+        }
+    }
 }

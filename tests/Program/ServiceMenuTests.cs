@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using DaltaFen.Foundation.Common.Util;
+using DaltaFen.ObveFen.Core;
+using DaltaFen.ObveFen.Core.Storage;
+using Xunit;
+
+namespace DaltaFen.Tests.Program
+{
+    /// <summary>P7–P10: the service menu and its operations through the running program.</summary>
+    [Collection("Permanent program")]
+    public class ServiceMenuTests
+    {
+        private readonly PermanentProgram program;
+
+        public ServiceMenuTests(PermanentProgram program)
+        {
+            this.program = program;
+        }
+
+        [Fact]
+        public void MenuInfoPropertiesAndActivate()
+        {
+            var info = program.ServiceMenu.ServiceMenuInfo;
+            Assert.Equal("Сервис приема платежных карт", info.Name);
+            Assert.Equal(PrintingHelper.GetPrintableVersion(typeof(BrisaroMoneyCollector)), info.Version);
+            Assert.True(program.ServiceMenu.ServiceAvailable);
+            Assert.Equal(new[] { "BrisaroDeviceSerialNumber", "ServiceCommandResult", "CurrendError", "ServiceCommand: ApplicationMenu", "ServiceCommand: CheckResume",
+                                 "ServiceCommand: TestBankHost", "ServiceCommand: TestBrisaroDevice", "ServiceCommand: PrintReviseChecks" },
+                         program.ServiceMenu.GetProperties().Select(p => p.Name));
+            Assert.Equal("Terminal 1", program.MoneyCollector.GetProperty("BrisaroDeviceSerialNumber").Value);
+            Assert.Equal("method", program.MoneyCollector.GetProperty("ServiceCommand: TestBankHost").Meta);
+
+            program.Clear();
+            program.MoneyCollector.Activate();
+            program.Expect("OnActivated");
+        }
+
+        [Theory]
+        [InlineData("ApplicationMenu", "0C")]
+        [InlineData("TestBankHost", "04")]
+        [InlineData("TestBrisaroDevice", "03")]
+        public void ServiceCommandReachesTerminalAndShowsResult(string command, string sub)
+        {
+            var before = Srv(program, sub).Length;
+            program.ServiceMenu.InvokeOperation("ServiceCommand: " + command);
+            ProgramFixture.WaitFor(() => Srv(program, sub).Length > before, 30);
+            ProgramFixture.WaitFor(() => program.MoneyCollector.GetProperty("ServiceCommandResult").Value == "Accepted", 30);
+        }
+
+        [Fact]
+        public void CheckResumeClosesDayStoresDateAndWritesReviseCheck()
+        {
+            var start = DateTime.Now;
+            var check = CloseDay(program);
+            Assert.True(new SessionManager(Path.Combine(program.RunDir, "sessionStorage.db")).GetLastReviseDate() >= start.AddSeconds(-1), "revise date");
+            Assert.True(program.ServiceMenu.ServiceAvailable);
+            Assert.True(File.Exists(check));
+        }
+
+        [Fact]
+        public void PrintReviseChecksPrintsEachCheckAndDeletesIt()
+        {
+            var checks = new[] { CloseDay(program), CloseDay(program) };
+            var printed = File.Exists(program.Bus.ReceiptFile) ? File.ReadAllText(program.Bus.ReceiptFile).Length : 0;
+            program.ServiceMenu.InvokeOperation("ServiceCommand: PrintReviseChecks");
+            ProgramFixture.WaitFor(() => !checks.Any(File.Exists), 60);
+            Assert.True(File.ReadAllText(program.Bus.ReceiptFile).Length > printed);
+        }
+
+        /// <summary>Runs CheckResume and gives the revise-check file named after the CloseDayShift's ERN.</summary>
+        private static string CloseDay(ProgramFixture program)
+        {
+            var before = Srv(program, "02").Length;
+            program.ServiceMenu.InvokeOperation("ServiceCommand: CheckResume");
+            ProgramFixture.WaitFor(() => Srv(program, "02").Length > before, 30);
+            var ern = Srv(program, "02")[before].Split(' ').First(w => w.StartsWith("ern=")).Substring(4);
+            var check = Path.Combine(program.RunDir, "Check_" + long.Parse(ern) + ".xml");
+            ProgramFixture.WaitFor(() => File.Exists(check), 30);
+            return check;
+        }
+
+        public static string[] Srv(ProgramFixture program, string sub)
+        {
+            return program.TerminalRequests("SRV").Where(l => l.Contains(" sub=" + sub + " ")).ToArray();
+        }
+    }
+
+    /// <summary>P9 rules: sessions left Requested are voided before the close of day; a refused close of day is retried.</summary>
+    [Collection("Failing close-day program")]
+    public class ReviseRuleTests
+    {
+        private readonly FailingCloseDayProgram program;
+
+        public ReviseRuleTests(FailingCloseDayProgram program)
+        {
+            this.program = program;
+        }
+
+        [Fact]
+        public void CheckResumeVoidsRequestedSessionFirstAndRetriesRefusedCloseDay()
+        {
+            program.ServiceMenu.InvokeOperation("ServiceCommand: CheckResume");
+            ProgramFixture.WaitFor(() => ServiceMenuTests.Srv(program, "02").Length >= 2, 60);
+            var requests = File.ReadAllLines(program.TerminalLog).Where(l => l.StartsWith("REQ ")).ToList();
+            var voi = requests.FindIndex(l => l.StartsWith("REQ VOI"));
+            Assert.InRange(voi, 0, requests.FindIndex(l => l.Contains(" sub=02 ")));
+            Assert.Single(requests, l => l.StartsWith("REQ VOI"));
+            Assert.Equal("UnexpectedResponse", program.MoneyCollector.GetProperty("ServiceCommandResult").Value);
+            Assert.Empty(Directory.GetFiles(program.RunDir, "Check*"));
+        }
+    }
+}
