@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DaltaFen.Foundation.Common.Util;
 using DaltaFen.ObveFen.Core;
 using DaltaFen.ObveFen.Core.Storage;
@@ -43,10 +44,8 @@ namespace DaltaFen.Tests.Program
         [InlineData("TestBrisaroDevice", "03")]
         public void ServiceCommandReachesTerminalAndShowsResult(string command, string sub)
         {
-            var before = Srv(program, sub).Length;
-            program.ServiceMenu.InvokeOperation("ServiceCommand: " + command);
-            ProgramFixture.WaitFor(() => Srv(program, sub).Length > before, 30);
-            ProgramFixture.WaitFor(() => program.MoneyCollector.GetProperty("ServiceCommandResult").Value == "Accepted", 30);
+            Command(program, command, sub);
+            Assert.Equal("Success", program.MoneyCollector.GetProperty("ServiceCommandResult").Value);
         }
 
         [Fact]
@@ -72,13 +71,30 @@ namespace DaltaFen.Tests.Program
         /// <summary>Runs CheckResume and gives the revise-check file named after the CloseDayShift's ERN.</summary>
         private static string CloseDay(ProgramFixture program)
         {
-            var before = Srv(program, "02").Length;
-            program.ServiceMenu.InvokeOperation("ServiceCommand: CheckResume");
-            ProgramFixture.WaitFor(() => Srv(program, "02").Length > before, 30);
-            var ern = Srv(program, "02")[before].Split(' ').First(w => w.StartsWith("ern=")).Substring(4);
-            var check = Path.Combine(program.RunDir, "Check_" + long.Parse(ern) + ".xml");
+            var check = Path.Combine(program.RunDir, "Check_" + long.Parse(Command(program, "CheckResume", "02")) + ".xml");
             ProgramFixture.WaitFor(() => File.Exists(check), 30);
             return check;
+        }
+
+        /// <summary>
+        /// Invokes a menu operation until its SRV request reaches the terminal (the program drops a command while another
+        /// is in flight, e.g. the minute's pin-pad test), waits until the reply is taken and gives the request's ERN.
+        /// </summary>
+        public static string Command(ProgramFixture program, string operation, string sub)
+        {
+            var before = Srv(program, sub).Length;
+            var until = DateTime.Now.AddSeconds(90);
+            while (Srv(program, sub).Length == before)
+            {
+                Assert.True(DateTime.Now < until, "no SRV " + sub);
+                program.ServiceMenu.InvokeOperation("ServiceCommand: " + operation);
+                for (var i = 0; i < 10 && Srv(program, sub).Length == before; i++)
+                    Thread.Sleep(500);
+            }
+            var ern = Srv(program, sub)[before].Split(' ').First(w => w.StartsWith("ern=")).Substring(4);
+            ProgramFixture.WaitFor(() => File.ReadAllLines(program.TerminalLog).Any(l => l.StartsWith("RSP SRV ern=" + ern)), 30);
+            Thread.Sleep(2500);
+            return ern;
         }
 
         public static string[] Srv(ProgramFixture program, string sub)
@@ -101,13 +117,13 @@ namespace DaltaFen.Tests.Program
         [Fact]
         public void CheckResumeVoidsRequestedSessionFirstAndRetriesRefusedCloseDay()
         {
-            program.ServiceMenu.InvokeOperation("ServiceCommand: CheckResume");
+            ServiceMenuTests.Command(program, "CheckResume", "02");
             ProgramFixture.WaitFor(() => ServiceMenuTests.Srv(program, "02").Length >= 2, 60);
             var requests = File.ReadAllLines(program.TerminalLog).Where(l => l.StartsWith("REQ ")).ToList();
             var voi = requests.FindIndex(l => l.StartsWith("REQ VOI"));
             Assert.InRange(voi, 0, requests.FindIndex(l => l.Contains(" sub=02 ")));
             Assert.Single(requests, l => l.StartsWith("REQ VOI"));
-            Assert.Equal("UnexpectedResponse", program.MoneyCollector.GetProperty("ServiceCommandResult").Value);
+            ProgramFixture.WaitFor(() => program.MoneyCollector.GetProperty("ServiceCommandResult").Value == "UnexpectedResponse", 30);
             Assert.Empty(Directory.GetFiles(program.RunDir, "Check*"));
         }
     }

@@ -763,7 +763,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                 else
                     {
                     DateTime sheduleTime = DateTime.Now + TimeSpan.FromMilliseconds(settings.RepeatReviseTimeout);
-                    this.scheduler.AddSchedule(new OneTimeSchedule(this.SendReviseCommand,  sheduleTime));
+                    this.scheduler.AddSchedule(new OneTimeSchedule(this.KillZombyTransactions, sheduleTime));
                     }
                 }
 
