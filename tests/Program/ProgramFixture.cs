@@ -93,6 +93,8 @@ namespace DaltaFen.Tests.Program
             Presenter.ShowInfoMessage += s => Events.Add("ShowInfoMessage");
             Presenter.ShowTerminalInfoMessage += s => Events.Add("ShowTerminalInfoMessage " + s);
             Presenter.ShowAdjustingTerminalInfoMessage += s => Events.Add("ShowAdjustingTerminalInfoMessage " + s);
+            // the machine enters Idle: IdleState deactivates the presenter
+            Presenter.OnDeactivated += () => Events.Add("Idle");
         }
 
         /// <summary>Waits for an event starting with <paramref name="prefix"/>, skipping others; returns it.</summary>
@@ -167,6 +169,19 @@ namespace DaltaFen.Tests.Program
     public class PermanentProgram : ProgramFixture
     {
         public PermanentProgram() : base(true, "")
+        {
+        }
+    }
+
+    [CollectionDefinition("Transactional program")]
+    public class TransactionalProgramCollection : ICollectionFixture<TransactionalProgram>
+    {
+    }
+
+    /// <summary>A socket per request, purchases by AUH (adjustable); the terminal answers 1.5 s after its INF.</summary>
+    public class TransactionalProgram : ProgramFixture
+    {
+        public TransactionalProgram() : base(false, "<PurchaseByAuthorize>true</PurchaseByAuthorize>", new Dictionary<string, string> { { "TERMINAL_DELAY_MS", "1500" } })
         {
         }
     }

@@ -829,6 +829,7 @@ namespace DaltaFen.ObveFen.Core.Controller
             log.DebugFormat("Входное воздействие: {0}, info.Result {1}", MethodInfo.GetCurrentMethod(), info.Result);
 
             DisableHideScreenTimer();
+            sharedData.TransactionInfo = info;
 
             if (sharedData.WasCanceled)
                 {
@@ -837,7 +838,6 @@ namespace DaltaFen.ObveFen.Core.Controller
                 return;
                 }
 
-            sharedData.TransactionInfo = info;
             if (info.Result == TransactionResult.Success)
                 {
                 sessionManager.UpdateSessionState(sharedData.CurrentSessionId, SessionState.Accepted);
@@ -897,6 +897,7 @@ namespace DaltaFen.ObveFen.Core.Controller
             log.DebugFormat("Входное воздействие: {0}, info.Result {1}", MethodInfo.GetCurrentMethod(), info.Result);
 
             DisableHideScreenTimer();
+            sharedData.TransactionInfo = info;
 
             if (sharedData.WasCanceled && info.Result == TransactionResult.Success)
                 {
@@ -904,8 +905,6 @@ namespace DaltaFen.ObveFen.Core.Controller
                 this.stateMachine.CastEvent(MoneyCollectorControllerEvents.CancelTransaction);
                 return;
                 }
-
-            sharedData.TransactionInfo = info;
 
             if (info.Result == TransactionResult.Success)
                 {

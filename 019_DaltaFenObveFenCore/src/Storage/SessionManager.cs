@@ -62,7 +62,7 @@ namespace DaltaFen.ObveFen.Core.Storage
 		public Session GetSession(int sessionId)
 		{
 			log.DebugFormat("Входное воздействие: {0}", MethodInfo.GetCurrentMethod());
-			return data.Sessions.First(x=> x.Id == sessionId);
+			return data.Sessions.FirstOrDefault(x=> x.Id == sessionId);
 		}
 
 		public Session GetSession(string autorizationId)

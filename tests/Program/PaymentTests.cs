@@ -1,0 +1,192 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DaltaFen.Foundation.Common;
+using Xunit;
+
+namespace DaltaFen.Tests.Program
+{
+    internal static class Pay
+    {
+        public static Money Rub(long kopecks)
+        {
+            return new Money(643, kopecks);
+        }
+
+        /// <summary>Waits for every prefix, in any order.</summary>
+        public static void ExpectAll(this ProgramFixture p, params string[] prefixes)
+        {
+            var left = prefixes.ToList();
+            while (left.Count > 0)
+            {
+                var e = p.Expect("", 60);
+                left.Remove(left.FirstOrDefault(e.StartsWith));
+            }
+        }
+
+        /// <summary>BeginDeposit with a fixed sum; returns the session id once the receipt is printed and the machine is Idle.</summary>
+        public static string FixedPayment(this ProgramFixture p, long sum, bool adjustable)
+        {
+            p.Clear();
+            var receipts = new FileInfo(p.Bus.ReceiptFile).Length;
+            p.CardAcceptor.BeginDeposit(Rub(sum), Rub(sum));
+            var id = p.Expect("OnDepositStarted Brisaro ").Split(' ')[2];
+            p.Expect("ShowTerminalInfoMessage Insert card");
+            Assert.Equal("OnCommitDeposit Card " + sum + " " + adjustable + " " + id, p.Expect("OnCommitDeposit", 60));
+            p.Expect("Idle");
+            Assert.True(new FileInfo(p.Bus.ReceiptFile).Length > receipts);
+            return id;
+        }
+
+        public static string Tag(string line, string name)
+        {
+            return Regex.Match(line, " " + name + "=(\\S+)").Groups[1].Value;
+        }
+    }
+
+    [Collection("Permanent program")]
+    public class PaymentTests
+    {
+        private readonly PermanentProgram p;
+
+        public PaymentTests(PermanentProgram program)
+        {
+            p = program;
+        }
+
+        [Fact]
+        public void FixedSumPaysByPurAndPrints()
+        {
+            p.FixedPayment(15000, false);
+            Assert.Contains("amount=15000", p.TerminalRequests("PUR").Last());
+        }
+
+        [Fact]
+        public void AuthorizeSalesChecksTheRangeThenPays()
+        {
+            p.Clear();
+            p.CardAcceptor.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            p.Expect("ShowEnterPaymentSum");
+            p.CardAcceptor.AuthorizeSales(Pay.Rub(500));
+            p.ExpectAll("OnAuthorizeError 1", "OnError 1");
+            p.CardAcceptor.AuthorizeSales(Pay.Rub(2500));
+            p.ExpectAll("OnAuthorizeError 2", "OnError 2");
+            p.CardAcceptor.AuthorizeSales(Pay.Rub(1500));
+            Assert.StartsWith("OnCommitDeposit Card 1500 False", p.Expect("OnCommitDeposit", 60));
+            p.Expect("Idle");
+            Assert.Contains("amount=1500 ", p.TerminalRequests("PUR").Last());
+        }
+
+        [Fact]
+        public void PresenterAsksAgainOnAWrongSumThenPays()
+        {
+            p.Clear();
+            p.MoneyCollector.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            p.Expect("ShowEnterPaymentSum");
+            p.Presenter.Proceed(Pay.Rub(5000));
+            p.Expect("ShowInfoMessage");
+            p.Presenter.Cancel();
+            p.Expect("ShowEnterPaymentSum");
+            p.Presenter.Proceed(Pay.Rub(1200));
+            Assert.StartsWith("OnCommitDeposit Card 1200", p.Expect("OnCommitDeposit", 60));
+            p.Expect("Idle");
+        }
+
+        [Fact]
+        public void CancelBeforeTheRequestByCallerOrPresenter()
+        {
+            var requests = p.TerminalRequests("PUR").Length;
+            p.Clear();
+            p.MoneyCollector.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            p.Expect("ShowEnterPaymentSum");
+            p.Presenter.Cancel();
+            p.ExpectAll("OnCancelDeposit", "Idle");
+            p.MoneyCollector.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            p.Expect("ShowEnterPaymentSum");
+            p.MoneyCollector.CancelDeposit();
+            p.ExpectAll("OnCancelDeposit", "Idle");
+            Assert.Equal(requests, p.TerminalRequests("PUR").Length);
+        }
+
+        [Fact]
+        public void DepositQueriesAndSessionCalls()
+        {
+            p.Clear();
+            p.MoneyCollector.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            var id = int.Parse(p.Expect("OnDepositStarted").Split(' ')[2]);
+            p.Expect("ShowEnterPaymentSum");
+            Assert.Equal(id, p.MoneyCollector.GetCurrentDeposit().sessionId.sessionId);
+            p.MoneyCollector.RequestDeposit();
+            p.Expect("OnRequestDeposit");
+            p.MoneyCollector.ResumeDeposit();
+            p.MoneyCollector.CommitDeposit();
+            p.MoneyCollector.EndDeposit();
+            p.Expect("OnDeactivated");
+            p.MoneyCollector.CancelDeposit();
+            p.ExpectAll("OnCancelDeposit", "Idle");
+        }
+
+        [Fact]
+        public void AdjustIsRefusedByDefaultSettings()
+        {
+            p.Clear();
+            p.MoneyCollector.AdjustDeposit(new SessionId("Brisaro", 1), Pay.Rub(100));
+            p.Expect("OnError 7");
+        }
+
+        [Fact]
+        public void AvailabilityFollowsThePrinter()
+        {
+            p.Clear();
+            BusFixture.Stop(p.Bus.Printer);
+            Assert.Equal("AvailabilityChanged False", p.Expect("AvailabilityChanged", 60));
+            p.Bus.StartPrinter();
+            Assert.Equal("AvailabilityChanged True", p.Expect("AvailabilityChanged", 60));
+        }
+    }
+
+    [Collection("Transactional program")]
+    public class TransactionalPaymentTests
+    {
+        private readonly TransactionalProgram p;
+
+        public TransactionalPaymentTests(TransactionalProgram program)
+        {
+            p = program;
+        }
+
+        [Fact]
+        public void AuhPaymentOnItsOwnSocketThenAdjust()
+        {
+            var id = p.FixedPayment(15000, true);
+            var auh = p.TerminalRequests("AUH").Last();
+            Assert.Contains("amount=15000", auh);
+            Assert.NotEqual(Pay.Tag(p.TerminalRequests("SRV").Last(), "conn"), Pay.Tag(auh, "conn"));
+            var auth = Pay.Tag(File.ReadAllLines(p.TerminalLog).Last(l => l.StartsWith("RSP AUH")), "auth");
+
+            p.Clear();
+            var session = new SessionId("Brisaro", int.Parse(id));
+            p.MoneyCollector.AdjustDeposit(session, Pay.Rub(10000));
+            p.ExpectAll("OnAdjustmentDeposit", "Idle");
+            var cmp = p.TerminalRequests("CMP").Last();
+            Assert.Contains("amount=10000", cmp);
+            Assert.Equal(auth, Pay.Tag(cmp, "auth"));
+
+            p.MoneyCollector.AdjustDeposit(session, Pay.Rub(9000));
+            p.Expect("OnError 5");
+            p.MoneyCollector.AdjustDeposit(new SessionId("Brisaro", 9999), Pay.Rub(9000));
+            p.Expect("OnError 4");
+        }
+
+        [Fact]
+        public void CancelWhileWaitingVoidsThatTransaction()
+        {
+            p.Clear();
+            p.MoneyCollector.BeginDeposit(Pay.Rub(7000), Pay.Rub(7000));
+            p.Expect("ShowTerminalInfoMessage");
+            p.MoneyCollector.CancelDeposit();
+            p.ExpectAll("OnCancelDeposit", "Idle");
+            Assert.Equal(Pay.Tag(p.TerminalRequests("AUH").Last(), "ern"), Pay.Tag(p.TerminalRequests("VOI").Last(), "ern"));
+        }
+    }
+}
