@@ -28,14 +28,19 @@ namespace DaltaFen.Tests.Program
         public static string FixedPayment(this ProgramFixture p, long sum, bool adjustable)
         {
             p.Clear();
-            var receipts = new FileInfo(p.Bus.ReceiptFile).Length;
-            p.CardAcceptor.BeginDeposit(Rub(sum), Rub(sum));
+            var receipts = Receipts(p);
+            p.MoneyCollector.BeginDeposit(Rub(sum), Rub(sum));
             var id = p.Expect("OnDepositStarted Brisaro ").Split(' ')[2];
             p.Expect("ShowTerminalInfoMessage Insert card");
             Assert.Equal("OnCommitDeposit Card " + sum + " " + adjustable + " " + id, p.Expect("OnCommitDeposit", 60));
             p.Expect("Idle");
-            Assert.True(new FileInfo(p.Bus.ReceiptFile).Length > receipts);
+            Assert.True(Receipts(p) > receipts);
             return id;
+        }
+
+        private static long Receipts(ProgramFixture p)
+        {
+            return File.Exists(p.Bus.ReceiptFile) ? new FileInfo(p.Bus.ReceiptFile).Length : 0;
         }
 
         public static string Tag(string line, string name)
@@ -65,7 +70,7 @@ namespace DaltaFen.Tests.Program
         public void AuthorizeSalesChecksTheRangeThenPays()
         {
             p.Clear();
-            p.CardAcceptor.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
+            p.MoneyCollector.BeginDeposit(Pay.Rub(1000), Pay.Rub(2000));
             p.Expect("ShowEnterPaymentSum");
             p.CardAcceptor.AuthorizeSales(Pay.Rub(500));
             p.ExpectAll("OnAuthorizeError 1", "OnError 1");
