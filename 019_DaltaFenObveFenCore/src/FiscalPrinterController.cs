@@ -159,6 +159,10 @@ namespace DaltaFen.ObveFen.Core
                 printer.OnReceiptPrinted -= OnCheckPrinted;
                 printer.OnError -= OnPrinterError;
                 printer = null;
+                if (!isActive)
+                {
+                    PrinterAvailabilityChanged(false);
+                }
                 OnPrinterError();
             }
         }

@@ -144,9 +144,10 @@ namespace DaltaFen.Tests.Program
         {
             p.Clear();
             BusFixture.Stop(p.Bus.Printer);
-            Assert.Equal("AvailabilityChanged False", p.Expect("AvailabilityChanged", 60));
+            p.Expect("AvailabilityChanged False", 60);
             p.Bus.StartPrinter();
-            Assert.Equal("AvailabilityChanged True", p.Expect("AvailabilityChanged", 60));
+            p.ExpectAll("AvailabilityChanged True", "Idle");
+            Assert.True(p.ServiceMenu.ServiceAvailable);
         }
     }
 

@@ -376,8 +376,9 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 				}
 				else if (messageId == waitType)
 				{
-					ExecuteCallback(frame, WaitCallbackAction);
+					var callback = WaitCallbackAction;
 					StopConnectionListening();
+					ExecuteCallback(frame, callback);
 				}
 				else
 				{
