@@ -195,4 +195,31 @@ namespace DaltaFen.Tests.Program
             Assert.Equal(Pay.Tag(p.TerminalRequests("AUH").Last(), "ern"), Pay.Tag(p.TerminalRequests("VOI").Last(), "ern"));
         }
     }
+
+    [Collection("Authorize program")]
+    public class AuthorizePaymentTests
+    {
+        private readonly AuthorizeProgram p;
+
+        public AuthorizePaymentTests(AuthorizeProgram program)
+        {
+            p = program;
+        }
+
+        [Fact]
+        public void AutPaymentOnTheOpenSocketThenAdjust()
+        {
+            var id = int.Parse(p.FixedPayment(12000, true));
+            Assert.Contains("amount=12000", p.TerminalRequests("AUT").Last());
+            var aut = File.ReadAllLines(p.TerminalLog).Last(l => l.StartsWith("RSP AUT"));
+
+            p.Clear();
+            p.MoneyCollector.AdjustDeposit(new SessionId("Brisaro", id), Pay.Rub(8000));
+            p.ExpectAll("OnAdjustmentDeposit", "Idle");
+            var cmp = p.TerminalRequests("CMP").Last();
+            Assert.Contains("amount=8000", cmp);
+            Assert.Equal(Pay.Tag(aut, "auth"), Pay.Tag(cmp, "auth"));
+            Assert.Equal(Pay.Tag(aut, "conn"), Pay.Tag(cmp, "conn"));
+        }
+    }
 }

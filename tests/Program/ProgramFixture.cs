@@ -185,4 +185,17 @@ namespace DaltaFen.Tests.Program
         {
         }
     }
+
+    [CollectionDefinition("Authorize program")]
+    public class AuthorizeProgramCollection : ICollectionFixture<AuthorizeProgram>
+    {
+    }
+
+    /// <summary>One socket to the terminal, payments by AUT (UseAuthorize, adjustable).</summary>
+    public class AuthorizeProgram : ProgramFixture
+    {
+        public AuthorizeProgram() : base(true, "<UseAuthorize>true</UseAuthorize>")
+        {
+        }
+    }
 }
