@@ -32,6 +32,7 @@ namespace DaltaFen.Tests.Program
         private BusFixture()
         {
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Dispose();
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Dispose();
             var daemon = Process.Start(new ProcessStartInfo("dbus-daemon", "--session --fork --print-address=1 --print-pid=1")
                                            { UseShellExecute = false, RedirectStandardOutput = true });
             var address = daemon.StandardOutput.ReadLine();

@@ -93,6 +93,8 @@ namespace DaltaFen.Tests.Program
             Presenter.ShowInfoMessage += s => Events.Add("ShowInfoMessage");
             Presenter.ShowTerminalInfoMessage += s => Events.Add("ShowTerminalInfoMessage " + s);
             Presenter.ShowAdjustingTerminalInfoMessage += s => Events.Add("ShowAdjustingTerminalInfoMessage " + s);
+            // the machine enters Idle: IdleState deactivates the presenter
+            Presenter.OnDeactivated += () => Events.Add("Idle");
         }
 
         /// <summary>Waits for an event starting with <paramref name="prefix"/>, skipping others; returns it.</summary>
@@ -193,6 +195,32 @@ namespace DaltaFen.Tests.Program
             manager.AddTransactionInfo(new DaltaFen.ObveFen.Core.TransactionInfo { AutorizationId = "A00077", InvoiceNumber = "000077" });
             manager.UpdateSessionState(id, DaltaFen.ObveFen.Core.Storage.SessionState.Requested);
             return file;
+        }
+    }
+
+    [CollectionDefinition("Transactional program")]
+    public class TransactionalProgramCollection : ICollectionFixture<TransactionalProgram>
+    {
+    }
+
+    /// <summary>A socket per request, purchases by AUH (adjustable); the terminal answers 1.5 s after its INF.</summary>
+    public class TransactionalProgram : ProgramFixture
+    {
+        public TransactionalProgram() : base(false, "<PurchaseByAuthorize>true</PurchaseByAuthorize>", new Dictionary<string, string> { { "TERMINAL_DELAY_MS", "1500" } })
+        {
+        }
+    }
+
+    [CollectionDefinition("Authorize program")]
+    public class AuthorizeProgramCollection : ICollectionFixture<AuthorizeProgram>
+    {
+    }
+
+    /// <summary>One socket to the terminal, payments by AUT (UseAuthorize, adjustable).</summary>
+    public class AuthorizeProgram : ProgramFixture
+    {
+        public AuthorizeProgram() : base(true, "<UseAuthorize>true</UseAuthorize>")
+        {
         }
     }
 }
