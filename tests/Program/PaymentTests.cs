@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -148,6 +149,29 @@ namespace DaltaFen.Tests.Program
             p.Bus.StartPrinter();
             p.ExpectAll("AvailabilityChanged True", "Idle");
             Assert.True(p.ServiceMenu.ServiceAvailable);
+        }
+
+        [Fact]
+        public void PrintErrorDuringAPaymentDisablesTheService()
+        {
+            p.Clear();
+            BusFixture.Stop(p.Bus.Printer);
+            p.Expect("AvailabilityChanged False", 60);
+            p.Bus.StartPrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
+            p.ExpectAll("AvailabilityChanged True", "Idle");
+            try
+            {
+                p.MoneyCollector.BeginDeposit(Pay.Rub(100), Pay.Rub(100));
+                p.Expect("OnCommitDeposit", 60);
+                p.Expect("AvailabilityChanged False", 60);
+                Assert.False(p.ServiceMenu.ServiceAvailable);
+            }
+            finally
+            {
+                BusFixture.Stop(p.Bus.Printer);
+                p.Bus.StartPrinter();
+            }
+            p.ExpectAll("AvailabilityChanged True", "Idle");
         }
     }
 

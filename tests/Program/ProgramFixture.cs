@@ -56,15 +56,21 @@ namespace DaltaFen.Tests.Program
                                                    }, RunDir);
 
             var publisher = new Publisher();
-            IMoneyCollector moneyCollector = null;
-            WaitFor(() => (moneyCollector = publisher.GetService<IMoneyCollector>(MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector")) != null, 60);
-            MoneyCollector = moneyCollector;
-            CardAcceptor = publisher.GetService<ICardAcceptor>(MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
-            ServiceMenu = publisher.GetService<IServiceMenu>("DaltaFen.BrisaroMoneyCollector.ServiceMenu", "/DaltaFen/BrisaroMoneyCollector/ServiceMenu");
-            Presenter = publisher.GetService<IBrisaroPresenter>("DaltaFen.BrisaroMoneyCollector.BrisaroPresenter", "/DaltaFen/BrisaroMoneyCollector/BrisaroPresenter");
+            MoneyCollector = Get<IMoneyCollector>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
+            CardAcceptor = Get<ICardAcceptor>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
+            ServiceMenu = Get<IServiceMenu>(publisher, "DaltaFen.BrisaroMoneyCollector.ServiceMenu", "/DaltaFen/BrisaroMoneyCollector/ServiceMenu");
+            Presenter = Get<IBrisaroPresenter>(publisher, "DaltaFen.BrisaroMoneyCollector.BrisaroPresenter", "/DaltaFen/BrisaroMoneyCollector/BrisaroPresenter");
             Subscribe();
             // the terminal's pin-pad test every minute makes the service available
             WaitFor(() => ServiceMenu.ServiceAvailable, 150);
+        }
+
+        /// <summary>The proxy once the program owns the bus name (a name with no owner gives none).</summary>
+        private static T Get<T>(Publisher publisher, string busName, string path) where T : class
+        {
+            T service = null;
+            WaitFor(() => (service = publisher.GetService<T>(busName, path)) != null, 60);
+            return service;
         }
 
         public string TerminalLog
