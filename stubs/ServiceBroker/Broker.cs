@@ -1,4 +1,4 @@
-// Stand-in for the registry of the DaltaFen.ServiceBroker service (bus.md section 2): entries with
+// Stand-in for the registry of the DaltaFen.ServiceBroker service: entries with
 // ids and secret keys, whole-entry updates checked by Id and Key, entries dropped when their bus
 // name loses its owner, and one OnServiceInterestChanged per change of a (consumer, provider,
 // interface) pair's satisfaction. OnEntryUpdated is never emitted.

@@ -15,7 +15,7 @@ namespace DaltaFen.Tests.Core
 {
     public class TerminalProtocolTests
     {
-        // protocol.md byte dump: PUR reply for ERN 1767225600, ECR 1, 150.00
+        // the protocol's sample PUR reply for ERN 1767225600, ECR 1, 150.00
         const string PurReply = "00 3B 97 F2 81 03 50 55 52 83 0A 31 37 36 37 32 32 35 36 30 30 82 01 31 9B 02 30 30 84 05 31 35 30 30 30 "
             + "8B 06 30 30 30 31 32 33 8C 06 41 31 42 32 43 33 9D 08 31 30 30 30 30 30 30 31";
 

@@ -55,14 +55,23 @@ namespace DaltaFen.Tests.Program
                                                        { "Product.DataPath", Path.Combine(RunDir, "data") }
                                                    }, RunDir);
 
-            var publisher = new Publisher();
-            MoneyCollector = Get<IMoneyCollector>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
-            CardAcceptor = Get<ICardAcceptor>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
-            ServiceMenu = Get<IServiceMenu>(publisher, "DaltaFen.BrisaroMoneyCollector.ServiceMenu", "/DaltaFen/BrisaroMoneyCollector/ServiceMenu");
-            Presenter = Get<IBrisaroPresenter>(publisher, "DaltaFen.BrisaroMoneyCollector.BrisaroPresenter", "/DaltaFen/BrisaroMoneyCollector/BrisaroPresenter");
-            Subscribe();
-            // the terminal's pin-pad test every minute makes the service available
-            WaitFor(() => ServiceMenu.ServiceAvailable, 150);
+            try
+            {
+                var publisher = new Publisher();
+                MoneyCollector = Get<IMoneyCollector>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
+                CardAcceptor = Get<ICardAcceptor>(publisher, MoneyCollectorBus, "/DaltaFen/MoneyCollector/BrisaroMoneyCollector");
+                ServiceMenu = Get<IServiceMenu>(publisher, "DaltaFen.BrisaroMoneyCollector.ServiceMenu", "/DaltaFen/BrisaroMoneyCollector/ServiceMenu");
+                Presenter = Get<IBrisaroPresenter>(publisher, "DaltaFen.BrisaroMoneyCollector.BrisaroPresenter", "/DaltaFen/BrisaroMoneyCollector/BrisaroPresenter");
+                Subscribe();
+                // the terminal's pin-pad test every minute makes the service available
+                WaitFor(() => ServiceMenu.ServiceAvailable, 150);
+            }
+            catch
+            {
+                // xunit disposes no fixture whose constructor failed, and a program left on the bus would hold its names
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>The proxy once the program owns the bus name (a name with no owner gives none).</summary>
