@@ -17,12 +17,8 @@ namespace DaltaFen.Tests.Program
         /// <summary>Waits for every prefix, in any order.</summary>
         public static void ExpectAll(this ProgramFixture p, params string[] prefixes)
         {
-            var left = prefixes.ToList();
-            while (left.Count > 0)
-            {
-                var e = p.Expect("", 60);
-                left.Remove(left.FirstOrDefault(e.StartsWith));
-            }
+            foreach (var prefix in prefixes)
+                p.Expect(prefix, 60);
         }
 
         /// <summary>BeginDeposit with a fixed sum; returns the session id once the receipt is printed and the machine is Idle.</summary>
@@ -168,6 +164,7 @@ namespace DaltaFen.Tests.Program
             }
             finally
             {
+                p.Clear();
                 BusFixture.Stop(p.Bus.Printer);
                 p.Bus.StartPrinter();
             }

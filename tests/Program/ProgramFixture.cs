@@ -33,6 +33,7 @@ namespace DaltaFen.Tests.Program
         public readonly IBrisaroPresenter Presenter;
         public readonly BlockingCollection<string> Events = new BlockingCollection<string>();
         private readonly Process terminal;
+        private readonly List<string> pending = new List<string>();
 
         protected ProgramFixture(bool permanent, string settings, IDictionary<string, string> terminalEnv = null)
         {
@@ -112,15 +113,24 @@ namespace DaltaFen.Tests.Program
             Presenter.OnDeactivated += () => Events.Add("Idle");
         }
 
-        /// <summary>Waits for an event starting with <paramref name="prefix"/>, skipping others; returns it.</summary>
+        /// <summary>
+        /// Takes the first event starting with <paramref name="prefix"/>, waiting for it; the others stay, since
+        /// signals raised one after another may arrive in another order.
+        /// </summary>
         public string Expect(string prefix, int seconds = 30)
         {
-            string e;
+            var e = pending.FirstOrDefault(x => x.StartsWith(prefix));
+            if (e != null)
+            {
+                pending.Remove(e);
+                return e;
+            }
             var until = DateTime.Now.AddSeconds(seconds);
             while (Events.TryTake(out e, Math.Max(0, (int)(until - DateTime.Now).TotalMilliseconds)))
             {
                 if (e.StartsWith(prefix))
                     return e;
+                pending.Add(e);
             }
             throw new TimeoutException("no " + prefix);
         }
@@ -128,6 +138,7 @@ namespace DaltaFen.Tests.Program
         public void Clear()
         {
             string e;
+            pending.Clear();
             while (Events.TryTake(out e))
             {
             }

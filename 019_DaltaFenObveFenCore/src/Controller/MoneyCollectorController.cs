@@ -92,7 +92,9 @@ namespace DaltaFen.ObveFen.Core.Controller
             this.cancelTarnsactionTimer = new Timer(x => this.stateMachine.CastEvent(MoneyCollectorControllerEvents.CancelTransaction), null, Timeout.Infinite, Timeout.Infinite);
             this.sendSrvFunctionTimer = new Timer(x =>
             {
-                this.sharedData.CurrentSrvFunction = SrvSubfunction.PinPadTest;
+                // a close of day in flight keeps its marker, or its reply would not store the revise
+                if (this.sharedData.CurrentSrvFunction != SrvSubfunction.CloseDayShift)
+                    this.sharedData.CurrentSrvFunction = SrvSubfunction.PinPadTest;
                 this.stateMachine.CastEvent(MoneyCollectorControllerEvents.SendSubfunction);
             }, null, Timeout.Infinite, Timeout.Infinite);
             }
