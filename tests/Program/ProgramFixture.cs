@@ -229,10 +229,10 @@ namespace DaltaFen.Tests.Program
     {
     }
 
-    /// <summary>A socket per request, purchases by AUH (adjustable); the terminal answers 1.5 s after its INF.</summary>
+    /// <summary>A socket per request, purchases by AUH (adjustable); the terminal answers 6 s after its INF, time enough to cancel.</summary>
     public class TransactionalProgram : ProgramFixture
     {
-        public TransactionalProgram() : base(false, "<PurchaseByAuthorize>true</PurchaseByAuthorize>", new Dictionary<string, string> { { "TERMINAL_DELAY_MS", "1500" } })
+        public TransactionalProgram() : base(false, "<PurchaseByAuthorize>true</PurchaseByAuthorize>", new Dictionary<string, string> { { "TERMINAL_DELAY_MS", "6000" } })
         {
         }
     }
