@@ -23,6 +23,8 @@ namespace DaltaFen.Tests.Storage
             Directory.CreateDirectory(dir);
         }
 
+        public static readonly TheoryData<string> Kinds = new TheoryData<string> { "Xml", "DataContract", "Binary", "IncXml", "IncDataContract" };
+
         public void Dispose()
         {
             Directory.Delete(dir, true);
@@ -47,11 +49,7 @@ namespace DaltaFen.Tests.Storage
 
         // L5: objects are kept, updated and removed, and a new storage on the same file sees them.
         [Theory]
-        [InlineData("Xml")]
-        [InlineData("DataContract")]
-        [InlineData("Binary")]
-        [InlineData("IncXml")]
-        [InlineData("IncDataContract")]
+        [MemberData(nameof(Kinds))]
         public void KeepsUpdatesRemovesAndReloads(string kind)
         {
             var s = Open(kind);
@@ -70,11 +68,7 @@ namespace DaltaFen.Tests.Storage
         }
 
         [Theory]
-        [InlineData("Xml")]
-        [InlineData("DataContract")]
-        [InlineData("Binary")]
-        [InlineData("IncXml")]
-        [InlineData("IncDataContract")]
+        [MemberData(nameof(Kinds))]
         public void MissingIdThrowsObjectNotFound(string kind)
         {
             var s = Open(kind);
@@ -86,11 +80,7 @@ namespace DaltaFen.Tests.Storage
         }
 
         [Theory]
-        [InlineData("Xml")]
-        [InlineData("DataContract")]
-        [InlineData("Binary")]
-        [InlineData("IncXml")]
-        [InlineData("IncDataContract")]
+        [MemberData(nameof(Kinds))]
         public void IdentifiersAreNotReusedAndClearResets(string kind)
         {
             var s = Open(kind);
