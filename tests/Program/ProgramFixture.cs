@@ -66,6 +66,8 @@ namespace DaltaFen.Tests.Program
                 Subscribe();
                 // the terminal's pin-pad test every minute makes the service available
                 WaitFor(() => ServiceMenu.ServiceAvailable, 150);
+                // the machine turns available on its way into Idle: that Idle must not reach the first test
+                Expect("Idle", 60);
             }
             catch
             {
