@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using DaltaFen.Foundation.Common.ClassDesigne;
 using DaltaFen.Foundation.Common.Collections;
 using DaltaFen.Foundation.Common.Infrastructure;
+using DaltaFen.Foundation.Common.Infrastructure.Configuration;
 using DaltaFen.Foundation.Common.Infrastructure.EventAggregator;
 using DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator;
 using DaltaFen.Foundation.Common.Infrastructure.PropertyPolling;
@@ -270,6 +271,33 @@ namespace DaltaFen.Tests.Foundation
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void Copy_directory_puts_each_file_at_its_own_level()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string source = Path.Combine(root, "a"), dest = Path.Combine(root, "c");
+            Directory.CreateDirectory(Path.Combine(source, "b"));
+            File.WriteAllText(Path.Combine(source, "t.txt"), "t");
+            File.WriteAllText(Path.Combine(source, "b", "x.bin"), "x");
+            try
+            {
+                new FileSystem().CopyDirectory(source, dest);
+
+                Assert.Equal(new[] { "t.txt" }, Directory.GetFiles(dest).Select(Path.GetFileName));
+                Assert.Equal("x", File.ReadAllText(Path.Combine(dest, "b", "x.bin")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void XPath_reader_reads_a_value_from_a_section_of_the_app_config()
+        {
+            Assert.Equal("app.config", new XPathConfigurationReader("DemoSettings").ReadParameterByXPath("Name"));
         }
 
         [Fact]

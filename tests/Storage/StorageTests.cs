@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DaltaFen.Foundation.Common.Storage;
+using DaltaFen.Foundation.Common.Storage.SQL;
 using Xunit;
 
 namespace DaltaFen.Tests.Storage
@@ -101,6 +102,20 @@ namespace DaltaFen.Tests.Storage
             s = Open(kind);
             Assert.Equal(0, s.Count);
             Assert.Equal(0, s.Save(new Item { Name = "g" }));
+        }
+
+        // As in Storage<T>, an object saved under a removed id is there again.
+        [Fact]
+        public void SqliteSaveOrUpdateBringsBackARemovedId()
+        {
+            using (var s = new SQLiteStorage<Item>(File, new XmlSerializer()))
+            {
+                s.Save(new Item { Name = "x" });
+                s.Remove(0);
+                s.SaveOrUpdate(0, new Item { Name = "y" });
+                Assert.Equal(1, s.Count);
+                Assert.Equal("y", s.GetObject(0).Name);
+            }
         }
 
         // A save that stopped after writing the temporary file is finished on load; a broken file fails the load.

@@ -99,7 +99,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 				CreateDirectory(destPath);
 			}
 
-			var files = GetFiles(sourcePath, "*.*");
+			var files = GetFiles(sourcePath);
 			foreach (var file in files)
 			{
 				string name = Path.GetFileName(file);

@@ -91,6 +91,7 @@ namespace DaltaFen.Foundation.Common.Storage.SQL
                             else
                             {
                                 item.SetData(this.serializer.Serialize(entity));
+                                item.IsDeleted = false;
                                 x.Update(item);
                             }
                             

@@ -156,7 +156,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
 			}
 		}
 
-		private static string ReadSectionXml(string filePath, string sectionName)
+		internal static string ReadSectionXml(string filePath, string sectionName)
 		{
 			var document = new System.Xml.XmlDocument();
 			document.Load(filePath);

@@ -35,7 +35,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
             // DTD processing is prohibited and no resolver is set, so the section's XML cannot
             // declare a DTD or load external entities.
             var sectionDocument = new XPathDocument(XmlReader.Create(
-                new StringReader(section.SectionInformation.GetRawXml()),
+                new StringReader(section.SectionInformation.GetRawXml() ?? ConfigurationFetcher.ReadSectionXml(configuration.FilePath, configurationSectionName)),
                 new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }));
             XPathNavigator sectionDocumentNavigator = sectionDocument.CreateNavigator();
 
