@@ -116,13 +116,14 @@ namespace DaltaFen.Facet.AdapterInterface
                                   }
 
                                   var prevWidget = this.CurrentWidget;
-                                  this.CurrentScreenIndex = widgetIndex;
 
                                   if (widgetIndex >= 0 && this.Widgets.Length <= widgetIndex)
                                   {
                                       throw new ApplicationException(
                                           "Could not find screen with index {0}".F(widgetIndex));
                                   }
+
+                                  this.CurrentScreenIndex = widgetIndex;
 
                                   if (this.CurrentWidget != null)
                                   {

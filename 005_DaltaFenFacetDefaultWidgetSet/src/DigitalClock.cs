@@ -51,7 +51,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
             get { return font; }
             set
             {
-                if (font != null)
+                if (font != null && font != value)
                 {
                     font.Dispose();
                 }

@@ -35,7 +35,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
             Interval = interval;
             FontColor = new Observable<Brush>(new SolidColorBrush(Colors.Black).FreezeIt());
             FontSize = new Observable<double>(16);
-            FontFamily = new Observable<System.Windows.Media.FontFamily>();
+            FontFamily = new Observable<System.Windows.Media.FontFamily>(SystemFonts.MessageFontFamily);
             FontStyle = new Observable<FontStyle>(System.Windows.FontStyles.Normal);
             FontWeight = new Observable<FontWeight>(System.Windows.FontWeights.Normal);
             Alignment = new Observable<TextAlignment>(TextAlignment.Center);

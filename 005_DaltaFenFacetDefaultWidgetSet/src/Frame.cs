@@ -64,8 +64,6 @@ namespace DaltaFen.Facet.DefaultWidgetSet
       }
       set
       {
-        showSound = value;
-
         string fullname = null;
 
         if (!string.IsNullOrEmpty(value))
@@ -77,6 +75,8 @@ namespace DaltaFen.Facet.DefaultWidgetSet
             throw new FileNotFoundException("Не найден звуковой файл '" + value + "' по полному адресу '" + fullname + "'");
           }
         }
+
+        showSound = value;
 
         if (showSoundPlayer != null)
         {
@@ -117,6 +117,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
 
     public override void UnbindObject()
     {
+      base.UnbindObject();
       if (Timer != null)
       {
         Timer.Stop();

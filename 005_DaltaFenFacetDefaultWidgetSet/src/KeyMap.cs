@@ -60,7 +60,11 @@ namespace DaltaFen.Facet.DefaultWidgetSet
                     };
                     res.SetValue(Canvas.LeftProperty, button.X);
                     res.SetValue(Canvas.TopProperty, button.Y);
-                    res.FontSize = button.FontSize ?? DefaultFontSize ?? double.NaN;
+                    var fontSize = button.FontSize ?? DefaultFontSize;
+                    if (fontSize.HasValue)
+                    {
+                        res.FontSize = fontSize.Value;
+                    }
                     res.FontFamily = new System.Windows.Media.FontFamily(button.FontFamily ?? DefaultFontFamily ?? "Tahoma");
                     res.Command = button.Action.ToButton(onSymbolPressed, canEnterSymbol, onBackspace, onClear, onChangeLayout);
                     var color = ColorParser.ParseString(button.Foreground ?? DefaultForeground ?? "Black");

@@ -22,7 +22,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
         return null;
       }
 
-      var bitmapSource = (BitmapSource)Source;
+      var bitmapSource = new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Bgra32, null, 0);
 
       if (bitmapSource.PixelWidth == 0 || bitmapSource.PixelHeight == 0)
       {
@@ -39,7 +39,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
                                             System.Math.Min(y, bitmapSource.PixelHeight - 1),
                                             1, 1), pixels, 4, 0);
 
-      // Byte 3 is read as alpha, as in 32-bit BGRA layouts.
+      // The source is read as 32-bit BGRA whatever its own format, so byte 3 is alpha.
       if (pixels[3] != 0)
       {
         return new PointHitTestResult(this, hitTestParameters.HitPoint);

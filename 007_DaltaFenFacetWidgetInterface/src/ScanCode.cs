@@ -47,7 +47,7 @@ namespace DaltaFen.Facet.WidgetInterface
             var ebvObj = obj as ScanCode;
             if (ebvObj == null)
             {
-                throw new InvalidCastException("Попытка сравнения переменных разных типов.");
+                return false;
             }
 
             return Code == ebvObj.Code

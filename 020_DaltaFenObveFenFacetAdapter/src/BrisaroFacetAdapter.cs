@@ -87,8 +87,9 @@ namespace DaltaFen.ObveFen.FacetAdapter
             LogUserAction("Нажата кнопка продолжить");
             AsyncRunner.Run(() =>
             {
-                if (service != null)
-                    service.Proceed(GetCurrentSum());
+                var presenter = service;
+                if (presenter != null)
+                    presenter.Proceed(GetCurrentSum());
             });
         }
 
@@ -107,8 +108,9 @@ namespace DaltaFen.ObveFen.FacetAdapter
             LogUserAction("Нажата кнопка отмена");
             AsyncRunner.Run(() =>
             {
-                if (service != null)
-                    service.Cancel();
+                var presenter = service;
+                if (presenter != null)
+                    presenter.Cancel();
             });
         }
 
@@ -158,7 +160,8 @@ namespace DaltaFen.ObveFen.FacetAdapter
                 log.Debug("Подпись на события IBrisaroPresenter завершена");
 
                 log.Debug("Try activate Service");
-                AsyncRunner.Run(() => service.Activate());
+                var presenter = service;
+                AsyncRunner.Run(() => presenter.Activate());
 
                 LogSystemAction("Сервис доступен");
             }

@@ -38,7 +38,7 @@ namespace DaltaFen.Facet.WidgetInterface.Resources
 
         public override IResource Clone()
         {
-            return this;
+            return new ImageResource(origin, imageSource);
         }
 
         public override void Dispose()
