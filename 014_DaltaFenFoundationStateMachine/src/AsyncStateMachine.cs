@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading.Tasks;
 using LoggingFoundation;
 
 namespace DaltaFen.Foundation.StateMachine
@@ -14,6 +15,8 @@ namespace DaltaFen.Foundation.StateMachine
 		private readonly object syncObj = new object();
 
 		private IStateDescription exceptionStateDescription;
+		private readonly object queueSyncObj = new object();
+		private Task lastAction = Task.FromResult(0);
 
 		/// <summary>
 		/// Событие, вызываемое при смене состояния.
@@ -129,7 +132,11 @@ namespace DaltaFen.Foundation.StateMachine
 		private void RunAsync(Action action)
 		{
 			var stateChanging = CreateDelegate(action);
-			stateChanging.BeginInvoke(null, null);
+			// Each action runs on the pool after the one cast before it, so events are handled in the order they came.
+			lock (queueSyncObj)
+			{
+				lastAction = lastAction.ContinueWith(t => stateChanging(), TaskScheduler.Default);
+			}
 		}
 		
 		private Action CreateDelegate(Action action)

@@ -49,7 +49,18 @@ namespace DaltaFen.Foundation.Common.Storage
                 try
                 {
                     // A leftover temporary file is promoted before reading, so a save that stopped
-                    // after writing it is not lost.
+                    // after writing it is not lost; one that does not read back whole is dropped.
+                    if (fs.Exists(tmpFile))
+                    {
+                        try
+                        {
+                            deserialize(fs, tmpFile);
+                        }
+                        catch (Exception)
+                        {
+                            fs.DeleteFile(tmpFile);
+                        }
+                    }
                     if (fs.Exists(tmpFile))
                     {
                         CopyTmpFile();

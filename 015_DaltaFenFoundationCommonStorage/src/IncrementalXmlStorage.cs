@@ -74,22 +74,24 @@ namespace DaltaFen.Foundation.Common.Storage
 
         private IDictionary<int, TObject> GetAllWithNulls()
         {
-            if (!this.fileSystem.Exists(this.filePath))
+            lock (this.syncObj)
             {
-                return new Dictionary<int, TObject>();
+                if (!this.fileSystem.Exists(this.filePath))
+                {
+                    return new Dictionary<int, TObject>();
+                }
+
+                var content = this.fileSystem.ReadAllText(this.filePath);
+                string xml = "<List>" + content + "</List>";
+                var xmlDocument = new XmlDocument();
+                xmlDocument.LoadXml(xml);
+                var storedEntities = xmlDocument.DocumentElement.SelectNodes(StoredEntityTagName).OfType<XmlElement>();
+                return storedEntities.Select(x =>
+                                                 {
+                                                     var result = this.serializer.Deserialize(x.InnerXml);
+                                                     return result;
+                                                 }).ToDictionary(x => x.Id, x => x.Entity);
             }
-
-            var content = this.fileSystem.ReadAllText(this.filePath);
-            string xml = "<List>" + content + "</List>";
-            var xmlDocument = new XmlDocument();
-            xmlDocument.LoadXml(xml);
-            var storedEntities = xmlDocument.DocumentElement.SelectNodes(StoredEntityTagName).OfType<XmlElement>();
-            return storedEntities.Select(x =>
-                                             {
-                                                 var result = this.serializer.Deserialize(x.InnerXml);
-                                                 return result;
-                                             }).ToDictionary(x => x.Id, x => x.Entity);
-
         }
 
         public TObject GetObject(int id)

@@ -20,9 +20,12 @@ namespace DaltaFen.Foundation.Common.Storage
 
         public void Clear()
         {
-            this.storageData.Objects.Clear();
-            this.storageData.CurrentIdentifier = -1;
-            this.SaveStorage();
+            lock (this.syncObj)
+            {
+                this.storageData.Objects.Clear();
+                this.storageData.CurrentIdentifier = -1;
+                this.SaveStorage();
+            }
         }
 
         public IDictionary<int, TObject> GetAll()
@@ -32,19 +35,25 @@ namespace DaltaFen.Foundation.Common.Storage
 
         public IDictionary<int, TObject> GetLast(int count)
         {
-            return
-                this.storageData.Objects.OrderByDescending(x => x.Key).Take(count).ToDictionary(
-                    x => x.Key, x => x.Value);
+            lock (this.syncObj)
+            {
+                return
+                    this.storageData.Objects.OrderByDescending(x => x.Key).Take(count).ToDictionary(
+                        x => x.Key, x => x.Value);
+            }
         }
 
         public TObject GetObject(int id)
         {
-            if (!this.storageData.Objects.ContainsKey(id))
+            lock (this.syncObj)
             {
-                throw new ObjectNotFoundException(string.Format("Объект с идентификатором [{0}] не найден", id));
-            }
+                if (!this.storageData.Objects.ContainsKey(id))
+                {
+                    throw new ObjectNotFoundException(string.Format("Объект с идентификатором [{0}] не найден", id));
+                }
 
-            return this.storageData.Objects[id];
+                return this.storageData.Objects[id];
+            }
         }
 
         public int Save(TObject entity)

@@ -121,10 +121,15 @@ namespace DaltaFen.ServiceBroker
                                         lock (syncObj)
                                         {
                                             IList<Delegate> map;
+                                            Delegate[] handlers;
 
-                                            if (!this.map.TryGetValue(eventName, out map)) return;
+                                            lock (this.map)
+                                            {
+                                                if (!this.map.TryGetValue(eventName, out map)) return;
+                                                handlers = map.ToArray();
+                                            }
 
-                                            foreach (var del in map.ToArray())
+                                            foreach (var del in handlers)
                                                 del.DynamicInvoke(parameters);
                                         }
                                     });

@@ -88,8 +88,11 @@ namespace DaltaFen.ServiceBroker
             this.address = address;
             this.serviceEntry = serviceEntry;
 
-            if (bus.RequestName(this.address.Bus) == RequestNameReply.PrimaryOwner)
-                bus.Register(new ObjectPath(this.address.Path), service);
+            var reply = bus.RequestName(this.address.Bus);
+            if (reply != RequestNameReply.PrimaryOwner && reply != RequestNameReply.AlreadyOwner)
+                throw new ApplicationException(
+                    string.Format("Не удалось зарегестрировать сервис сообщений {0}", this.address.Bus));
+            bus.Register(new ObjectPath(this.address.Path), service);
 
             try
             {

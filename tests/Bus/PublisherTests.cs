@@ -148,6 +148,18 @@ namespace DaltaFen.Tests.Bus
             }
         }
 
+        // The broker stand-in owns its name, so this publisher's request is only queued.
+        [Fact]
+        public void PublishUnderANameOwnedElsewhereFailsAndAdvertisesNothing()
+        {
+            var entry = new ServiceEntry<IPrinterUser> { BusName = "DaltaFen.ServiceBroker", BusPath = "/DaltaFen/PrinterUser" };
+            entry.AddInterface<IPrinterUser>();
+
+            Assert.Throws<ApplicationException>(() => new Publisher().Publish(new PrinterUser(), entry));
+            var broker = SessionBusInitializer.Instance.SessionBus.GetObject<IServiceBroker>("DaltaFen.ServiceBroker", new ObjectPath("/DaltaFen/ServiceBroker"));
+            Assert.Empty(broker.GetServicesWithAddress("DaltaFen.PrinterUser"));
+        }
+
         [Fact]
         public void PropertyControllerGivesPropertiesAndRunsOperations()
         {

@@ -85,6 +85,24 @@ namespace DaltaFen.Tests.Foundation
             Assert.Equal("Busy", machine.CurrentState.Name);
         }
 
+        // A chain of 100 states: an event handled out of turn finds no edge and is dropped.
+        [Fact]
+        public void Events_are_handled_in_the_order_they_are_cast()
+        {
+            var states = new StateDescription[100];
+            for (int i = 0; i < states.Length; i++)
+            {
+                states[i] = State("S" + i);
+                if (i > 0) states[i - 1].AddEdge(states[i], new BaseEvent("E" + i));
+            }
+            var machine = new AsyncStateMachine();
+            machine.SetInitialState(states[0]);
+
+            for (int i = 1; i < states.Length; i++) machine.CastEvent(new BaseEvent("E" + i));
+
+            WaitEntered(states[states.Length - 1]);
+        }
+
         [Theory]
         [InlineData(true, false, "A")]
         [InlineData(false, true, "B")]

@@ -16,6 +16,8 @@ namespace DaltaFen.Tests.Storage
             public string Name { get; set; }
         }
 
+        public class SpecialItem : Item { }
+
         private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private string File => Path.Combine(dir, "store");
 
@@ -118,7 +120,19 @@ namespace DaltaFen.Tests.Storage
             }
         }
 
-        // A save that stopped after writing the temporary file is finished on load; a broken file fails the load.
+        // A save that fails inside its transaction (an Item subtype the XmlSerializer does not know) leaves later saves working.
+        [Fact]
+        public void SqliteSavesAfterAFailedSave()
+        {
+            using (var s = new SQLiteStorage<Item>(File, new XmlSerializer()))
+            {
+                Assert.Throws<InvalidOperationException>(() => s.Save(new SpecialItem { Name = "x" }));
+                Assert.Equal(0, s.Save(new Item { Name = "y" }));
+            }
+        }
+
+        // A save that stopped after writing the temporary file is finished on load, one cut off while writing it is
+        // dropped; a broken file fails the load.
         [Theory]
         [InlineData("Xml")]
         [InlineData("DataContract")]
@@ -133,6 +147,8 @@ namespace DaltaFen.Tests.Storage
             System.IO.File.WriteAllBytes(File, saved);
             Assert.Equal("0=a,1=b", Names(Open(kind).GetAll()));
             Assert.False(System.IO.File.Exists(File + ".tmp"));
+            System.IO.File.WriteAllBytes(File + ".tmp", saved.Take(saved.Length / 2).ToArray());
+            Assert.Equal("0=a,1=b", Names(Open(kind).GetAll()));
 
             System.IO.File.WriteAllText(File, "broken");
             Assert.Throws<ApplicationException>(() => Open(kind));

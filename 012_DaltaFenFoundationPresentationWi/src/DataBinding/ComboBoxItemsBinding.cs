@@ -11,6 +11,7 @@ namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
         private readonly ComboBox comboBox;
         private readonly TypeToBindTo instance;
         private readonly PropertyInfo property;
+        private IEnumerable boundCollection;
 
         public ComboBoxItemsBinding(ComboBox comboBox, string propertyName, TypeToBindTo instance)
         {
@@ -22,6 +23,7 @@ namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
         public void Bind()
         {
             var collection = property.GetValue(instance, null) as IEnumerable;
+            boundCollection = collection;
 
             if (collection is IBindingList)
             {
@@ -53,7 +55,7 @@ namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
 
         public void Dispose()
         {
-            var collection = property.GetValue(instance, null) as IEnumerable;
+            var collection = boundCollection;
 
             if (collection is IBindingList)
             {

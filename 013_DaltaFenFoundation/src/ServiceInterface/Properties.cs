@@ -80,7 +80,10 @@ namespace DaltaFen.Foundation.ServiceInterface
 
         public void BeginUpdate()
         {
-            updateCount++;
+            lock (syncObject)
+            {
+                updateCount++;
+            }
         }
 
         /// <summary>
@@ -89,23 +92,32 @@ namespace DaltaFen.Foundation.ServiceInterface
         /// <exception cref="ApplicationException">updateCount меньше единицы.</exception>
         public void EndUpdate()
         {
-            if (updateCount == 1)
+            lock (syncObject)
             {
-                if (OnPropertiesChanged != null && dirtyProperties != null)
-                    OnPropertiesChanged(dirtyProperties.Values.ToArray());
-                dirtyProperties = null;
+                if (updateCount == 1)
+                {
+                    if (OnPropertiesChanged != null && dirtyProperties != null)
+                        OnPropertiesChanged(dirtyProperties.Values.ToArray());
+                    dirtyProperties = null;
+                }
+                if (updateCount < 1)
+                    throw new ApplicationException(@"updateCount меньше единицы!");
+                updateCount--;
             }
-            if (updateCount < 1)
-                throw new ApplicationException(@"updateCount меньше единицы!");
-            updateCount--;
         }
 
         public void EndUpdate(bool discardNotification)
         {
             if (discardNotification)
             {
-                dirtyProperties = null;
-                updateCount--;
+                lock (syncObject)
+                {
+                    if (updateCount < 1)
+                        throw new ApplicationException(@"updateCount меньше единицы!");
+                    if (updateCount == 1)
+                        dirtyProperties = null;
+                    updateCount--;
+                }
             }
             else
                 EndUpdate();
@@ -113,7 +125,7 @@ namespace DaltaFen.Foundation.ServiceInterface
 
         public void UpdateProperty(bool value, string name)
         {
-            UpdateProperty(value ? "1" : "0", name, string.Empty, IntMeta);
+            UpdateProperty(value ? "1" : "0", name, string.Empty, BoolMeta);
         }
 
         public void UpdateProperty(int value, string name)

@@ -170,7 +170,16 @@ namespace DaltaFen.Foundation.Common.Storage.SQL
                     this.connection = new SQLite.SQLiteConnection(this.dbPath);
                 }
 
-                return action(this.connection);
+                try
+                {
+                    return action(this.connection);
+                }
+                catch (Exception)
+                {
+                    // A write that failed inside its transaction leaves the connection ready for the next one.
+                    this.connection.Rollback();
+                    throw;
+                }
             }
         }
 
