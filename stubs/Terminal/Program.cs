@@ -162,7 +162,7 @@ namespace Terminal
             var sub = request.Get(0x1A);
             if (sub == null || sub.Length == 0 || sub[0] != 0x02)
             {
-                return Echo(request, "SRV").Add(0x9B, "00");
+                return Echo(request, "SRV").Add(0x9B, "00").Add(0x9D, TerminalId);
             }
             if (failCloseDay)
             {

@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using DaltaFen.Foundation.Common;
 using DaltaFen.ObveFen.Core;
 using DaltaFen.ObveFen.Core.CardAcceptor;
 using DaltaFen.ObveFen.Core.Controller;
 using DaltaFen.ObveFen.Core.Protocol;
 using DaltaFen.ObveFen.Core.Protocol.Constants;
+using DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands;
 using DaltaFen.ObveFen.Core.Protocol.Tags;
 using Xunit;
 
@@ -22,10 +25,11 @@ namespace DaltaFen.Tests.Core
         class CapturingConnection : IServerConnection
         {
             public readonly List<byte[]> Sent = new List<byte[]>();
+            public readonly Queue<byte> Replies = new Queue<byte>(); // filled before the listener starts
             public void Connect() { }
             public void Send(byte[] data) { Sent.Add(data); }
-            public byte[] Read(int count) { throw new NotSupportedException(); }
-            public bool IsDataAvailable() { return false; }
+            public byte[] Read(int count) { return Enumerable.Range(0, count).Select(i => Replies.Dequeue()).ToArray(); }
+            public bool IsDataAvailable() { return Replies.Count > 0; }
             public bool IsConnected() { return true; }
             public void Dispose() { }
         }
@@ -45,6 +49,84 @@ namespace DaltaFen.Tests.Core
             var connection = new CapturingConnection();
             send(new CardAcceptorController(connection, 1));
             return connection.Sent.Single();
+        }
+
+        // queues the terminal's reply to the last request: same ERN, ECR 1, result 00, plus the given tags
+        static void Answer(CapturingConnection connection, string messageId, params Tag[] tags)
+        {
+            var frame = new MessageFrame(TtkNumber.Ttk2);
+            frame.AddTag(new Tag(TagNumber.OutMessageId, Encoding.ASCII.GetBytes(messageId)));
+            frame.AddTag(new Tag(TagNumber.OutERN, connection.Sent.Last().Skip(11).Take(10).ToArray()));
+            frame.AddTag(new Tag(TagNumber.OutECRNumber, Encoding.ASCII.GetBytes("1")));
+            frame.AddTag(new Tag(TagNumber.ResponseCode, Encoding.ASCII.GetBytes("00")));
+            tags.ToList().ForEach(frame.AddTag);
+            var bytes = frame.ToBytes();
+            bytes[2] = 0x97;
+            bytes.ToList().ForEach(connection.Replies.Enqueue);
+        }
+
+        [Fact]
+        public void PinPadTestReplyGivesTheTerminalIdAsDeviceId()
+        {
+            var connection = new CapturingConnection();
+            var controller = new CardAcceptorController(connection, 1);
+            var received = new ManualResetEvent(false);
+            controller.OnTerminalNumberReceived += n => received.Set();
+            controller.GetTernminalNumber();
+            Answer(connection, "SRV", new Tag(TagNumber.TerminalId, Encoding.ASCII.GetBytes("10000001")));
+            controller.InitializeConnection();
+
+            Assert.True(received.WaitOne(5000));
+            Assert.Equal("Terminal 10000001", controller.DeviceId);
+            controller.Dispose();
+        }
+
+        [Fact]
+        public void BalanceReplyReachesOnBalanse()
+        {
+            var connection = new CapturingConnection();
+            var controller = new CardAcceptorController(connection, 1);
+            var balances = new BlockingCollection<TransactionInfo>();
+            controller.OnBalanse += balances.Add;
+            controller.SendBalanceRequest();
+            Answer(connection, "BAL");
+            controller.InitializeConnection();
+
+            TransactionInfo info;
+            Assert.True(balances.TryTake(out info, 5000));
+            Assert.Equal(TransactionResult.Accepted, info.Result);
+            controller.Dispose();
+        }
+
+        [Fact]
+        public void ErrorAfterAnUnansweredDeviceIdRequestReachesOnError()
+        {
+            var connection = new CapturingConnection();
+            var controller = new CardAcceptorController(connection, 1);
+            var errors = new BlockingCollection<TransactionInfo>();
+            controller.OnError += errors.Add;
+            controller.GetDeviceId(); // the terminal stays silent for the 2 s
+            Bytes(PurReply).ToList().ForEach(connection.Replies.Enqueue); // a reply for another operation
+            controller.InitializeConnection();
+
+            TransactionInfo info;
+            Assert.True(errors.TryTake(out info, 5000));
+            Assert.Equal(TransactionResult.UnexpectedResponse, info.Result);
+            controller.Dispose();
+        }
+
+        [Fact]
+        public void RefundCarriesTheInvoiceNumber()
+        {
+            var connection = new CapturingConnection();
+            var controller = new TransactionableCardAcceptorController(connection, 1);
+            controller.SendReturnMoneyMessage(new TransactionInfo { InvoiceNumber = "123" }, new Money(Money.CurrencyCodes.RUR, 15000));
+            controller.Dispose();
+
+            var sent = connection.Sent.Single();
+            sent[2] = 0x97; // read the request back as a reply frame
+            var factory = new TagFactory();
+            Assert.Equal("123", MessageFrame.Parse(sent, factory).GetStringTagParameter(factory, TagNumber.InvoiceNumber));
         }
 
         [Theory]
@@ -180,6 +262,41 @@ namespace DaltaFen.Tests.Core
             Assert.Equal("<line fontSize=\"Big\"><column width=\"21\" alignment=\"center\">ИТОГО</column></line>\n<feed>2</feed>\n"
                 + "<line fontSize=\"Big\"><column width=\"11\" alignment=\"left\">Сумма</column><column width=\"10\" alignment=\"right\">150.00</column></line>\n",
                 frame.GetPdsReceipt(true));
+        }
+
+        static string Receipt(string commands) // "code:text|code:text", lengths low byte first
+        {
+            var pds = new List<byte>(Encoding.ASCII.GetBytes("PDS\u000202"));
+            foreach (var command in commands.Split('|').Select(c => c.Split(':')))
+            {
+                var data = Encoding.GetEncoding(1251).GetBytes(command[1]);
+                pds.AddRange(new[] { Convert.ToByte(command[0], 16), (byte)data.Length, (byte)0 });
+                pds.AddRange(data);
+            }
+            var frame = new MessageFrame(TtkNumber.Ttk2);
+            frame.AddTag(new Tag(TagNumber.ReceiptPds, pds.ToArray()));
+            return frame.GetPdsReceipt(true);
+        }
+
+        const string Line = "<line fontSize=\"Medium\"><column width=\"42\" alignment=\"center\">{0}</column></line>\n";
+
+        [Theory]
+        [InlineData("0D:one|0D:two", "one", "two")]
+        [InlineData("0D:one|1A:FontBig", "one", null)]
+        [InlineData("0D:one|11:", "one", null)]
+        [InlineData("0D:A & <B>", "A &amp; &lt;B&gt;", null)]
+        public void ReceiptKeepsEveryTextAsWellFormedLines(string commands, string first, string second)
+        {
+            Assert.Equal(string.Format(Line, first) + (second == null ? "" : string.Format(Line, second)), Receipt(commands));
+        }
+
+        [Fact]
+        public void PdsCommandBytesAreReadBackByTheReceiptParser()
+        {
+            var pds = Encoding.ASCII.GetBytes("PDS\u000202").Concat(new PdsCommand(0x0D, Encoding.ASCII.GetBytes("Hello")).ToBytes()).ToArray();
+            var frame = new MessageFrame(TtkNumber.Ttk2);
+            frame.AddTag(new Tag(TagNumber.ReceiptPds, pds));
+            Assert.Equal(string.Format(Line, "Hello"), frame.GetPdsReceipt(true));
         }
     }
 }

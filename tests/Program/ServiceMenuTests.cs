@@ -30,7 +30,7 @@ namespace DaltaFen.Tests.Program
             Assert.Equal(new[] { "BrisaroDeviceSerialNumber", "ServiceCommandResult", "CurrendError", "ServiceCommand: ApplicationMenu", "ServiceCommand: CheckResume",
                                  "ServiceCommand: TestBankHost", "ServiceCommand: TestBrisaroDevice", "ServiceCommand: PrintReviseChecks" },
                          program.ServiceMenu.GetProperties().Select(p => p.Name));
-            Assert.Equal("Terminal 1", program.MoneyCollector.GetProperty("BrisaroDeviceSerialNumber").Value);
+            Assert.Equal("Terminal 10000001", program.MoneyCollector.GetProperty("BrisaroDeviceSerialNumber").Value);
             Assert.Equal("method", program.MoneyCollector.GetProperty("ServiceCommand: TestBankHost").Meta);
 
             program.Clear();

@@ -178,7 +178,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
                             {
                                 CheckResponse(frame, info => {
                                     terminalNumberRequest = false;
-                                    currentDeviceId = ("Terminal {0}").F(info.EcrNumber);
+                                    currentDeviceId = ("Terminal {0}").F(info.TerminalId);
                                     log.Debug(("Получен Id терминала Brisaro: {0}").F(currentDeviceId));
                                     OnTerminalNumberReceived(info.EcrNumber);
                                 });
@@ -210,6 +210,9 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
                         break;
                     case "CMP":
                         CheckResponse(frame, OnAdjustment);
+                        break;
+                    case "BAL":
+                        CheckResponse(frame, OnBalanse);
                         break;
                     default:
                         OnDataReceive(new TransactionInfo {Result = TransactionResult.DataReceived, TagList = frame.GetTagList()});
@@ -426,6 +429,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
             //ждем 2 секунды получения id. ...
             //потом возвращаем результат. если нет - пробуем  еще
             deviceIdResetEvent.WaitOne(2000);
+            errorEventAvailable = true; // без ответа ошибки снова идут в OnError
             return currentDeviceId;
         }
 
@@ -504,7 +508,9 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
          * transactionInfo - Информация об требуемой транзакции.
          */
         private byte[] ReturnMoneyMessage(TransactionInfo transactionInfo, Money sum) {
-            return PaymentMessage(sum, "REF").ToBytes();
+            MessageFrame message = PaymentMessage(sum, "REF");
+            message.AddTag(new InvoiceNumberTag(transactionInfo.InvoiceNumber));
+            return message.ToBytes();
         }
 
         /**

@@ -65,6 +65,8 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 		public void Dispose()
 		{
 			log.Debug("Входное воздействие: {0}".F(MethodBase.GetCurrentMethod()));
+			listenTimer.Dispose();
+			serverConnectiion.Dispose();
 		}
 
 		public void InitializeConnection()
@@ -177,7 +179,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 				SendCommandWithConnection(SrvSubfunctionMessage(SrvSubfunction.PinPadTest), "SRV",
 					(info) =>
 					{
-						currentDeviceId = "Terminal {0}".F(info.EcrNumber);
+						currentDeviceId = "Terminal {0}".F(info.TerminalId);
 						OnTerminalNumberReceived(info.EcrNumber);
 					});
 			});
@@ -241,7 +243,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 			MessageFrame messageFrame = PaymentMessage(sum, "REF");
 			messageFrame.AddTag(new InvoiceNumberTag(transactionInfo.InvoiceNumber));
 
-			return PaymentMessage(sum, "REF");
+			return messageFrame;
 		}
 
 		MessageFrame BalanceMessage()
@@ -470,7 +472,11 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 				if (transactionInfo.MessageId == "REF" || transactionInfo.MessageId == "AUT")
 				{
 					transactionInfo.RRN = frame.GetStringTagParameter(tagFactory, TagNumber.RetrievalReferenceNumber);
-					transactionInfo.RRN = GetRrnFromPdsReceipt(transactionInfo.ReceiptPdsFirst);
+					var pdsRrn = GetRrnFromPdsReceipt(transactionInfo.ReceiptPdsFirst);
+					if (pdsRrn.IsNotNullNorEmpty())
+					{
+						transactionInfo.RRN = pdsRrn;
+					}
 				}
 
 				log.DebugFormat("Received response. Info: {0}", transactionInfo.ToText());

@@ -42,6 +42,7 @@ namespace DaltaFen.ObveFen.Core.ServerConnection
 				if (!IsConnected)
 				{
 					log.DebugFormat("Установка связи с терминалом. Адрес {0}, порт {1}", serverAddress.Address, serverAddress.Port);
+					client.Close();
 					client = new TcpClient
 					{
 						ReceiveTimeout = settings.ReceiveMessageTimeout,

@@ -26,11 +26,12 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter
 
         public static PdsFrame Parse(byte[] data, ICommandFactory commandFactory)
         {
-            var headerSize = PdsHeader.Parse(data).ToBytes().Length;
+            var header = PdsHeader.Parse(data);
+            var headerSize = header.ToBytes().Length;
             var commandList = new List<Commands.PdsCommand>();
 
             var i = headerSize;
-            do
+            while (i < data.Length)
             {
                 var code = data[i];
                 int commandDataLength = i + 3 > data.Length ? 0 : data[i + 2]*256 + data[i + 1];
@@ -69,9 +70,9 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter
                 }
 
                 i += commandData.Length + 3;
-            } while (i < data.Length);
+            }
 
-            return new PdsFrame(commandList);
+            return new PdsFrame(commandList) { header = header };
         }
 
         public override string ToString()

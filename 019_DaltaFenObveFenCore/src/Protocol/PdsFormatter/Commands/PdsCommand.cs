@@ -21,8 +21,8 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
             commandBody = new byte[commandData.Length + 3];
 
             commandBody[0] = commandCode;
-            commandBody[1] = (byte) ((commandData.Length & 0xFF00) >> 8);
-            commandBody[2] = (byte) commandData.Length;
+            commandBody[1] = (byte) commandData.Length;
+            commandBody[2] = (byte) ((commandData.Length & 0xFF00) >> 8);
             
             if (commandData.Length != 0)
             {

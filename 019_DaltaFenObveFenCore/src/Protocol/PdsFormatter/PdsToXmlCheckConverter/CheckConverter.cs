@@ -55,6 +55,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
                     case PdsCommandCode.SetFontIdNumber:
                         currentFontSize = GetFontSize(commandList[i]);
                         i++;
+                        if (i == commandList.Count) break;
                         var codeFont = (PdsCommandCode) commandList[i].GetCommandCode();
                         if (codeFont == PdsCommandCode.AlignCenter
                             || codeFont == PdsCommandCode.AlignLeft
@@ -71,7 +72,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
                             {
                                 currentAlignment = alignmentMap[codeFont];
                                 i++;
-                                if (commandList[i].GetCommandCode() == (int) PdsCommandCode.Text)
+                                if (i < commandList.Count && commandList[i].GetCommandCode() == (int) PdsCommandCode.Text)
                                 {
                                     var pdsElements = GetElementList(commandList[i].GetCommandData());
                                     elementList.AddRange(pdsElements);
@@ -86,7 +87,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
                     case PdsCommandCode.AlignRight:
                         currentAlignment = alignmentMap[code];
                         i++;
-                        if (commandList[i].GetCommandCode() == (int)PdsCommandCode.Text)
+                        if (i < commandList.Count && commandList[i].GetCommandCode() == (int)PdsCommandCode.Text)
                         {
                             var pdsElements = GetElementList(commandList[i].GetCommandData());
                             elementList.AddRange(pdsElements);
@@ -133,6 +134,10 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
                             (groupElementList.Last() as TextElement).AddCollumn(
                                 (elements[i] as TextElement).Text,
                                 (elements[i] as TextElement).FontSize);
+                        }
+                        else
+                        {
+                            groupElementList.Add(elements[i]);
                         }
                     }
                     else

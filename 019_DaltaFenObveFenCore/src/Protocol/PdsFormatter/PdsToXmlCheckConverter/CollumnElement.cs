@@ -42,7 +42,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.PdsToXmlCheckConverter
                     break;
             }
 
-            return string.Format(formatTemplate, stringLength, alignment, elementString);
+            return string.Format(formatTemplate, stringLength, alignment, System.Security.SecurityElement.Escape(elementString));
         }
     }
 }
