@@ -83,11 +83,13 @@ namespace DaltaFen.ObveFen.Core
 
         private void OnPrinterError()
         {
-            if (!isActive)
+            if (!isActive && !printFirst && !printSecond)
             {
                 return;
             }
             isActive = false;
+            printFirst = false;
+            printSecond = false;
             checkPrintedHelper.OnExit();
             PrintingError();
             if (isInteractive)

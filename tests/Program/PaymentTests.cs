@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DaltaFen.Foundation.Common;
+using DaltaFen.ObveFen.Core.Storage;
 using Xunit;
 
 namespace DaltaFen.Tests.Program
@@ -241,6 +242,19 @@ namespace DaltaFen.Tests.Program
             Assert.Contains("amount=8000", cmp);
             Assert.Equal(Pay.Tag(aut, "auth"), Pay.Tag(cmp, "auth"));
             Assert.Equal(Pay.Tag(aut, "conn"), Pay.Tag(cmp, "conn"));
+        }
+
+        [Fact]
+        public void AdjustOfAnEarlierSessionMarksThatSession()
+        {
+            var earlier = int.Parse(p.FixedPayment(5000, true));
+            var last = int.Parse(p.FixedPayment(6000, true));
+            p.Clear();
+            p.MoneyCollector.AdjustDeposit(new SessionId("Brisaro", earlier), Pay.Rub(4000));
+            p.ExpectAll("OnAdjustmentDeposit", "Idle");
+            var store = new SessionManager(Path.Combine(p.RunDir, "sessionStorage.db"));
+            Assert.Equal(SessionState.Calculated, store.GetSession(earlier).SessionState);
+            Assert.Equal(SessionState.Accepted, store.GetSession(last).SessionState);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -66,6 +67,32 @@ namespace DaltaFen.Tests.Program
             program.ServiceMenu.InvokeOperation("ServiceCommand: PrintReviseChecks");
             ProgramFixture.WaitFor(() => !checks.Any(File.Exists), 60);
             Assert.True(File.ReadAllText(program.Bus.ReceiptFile).Length > printed);
+        }
+
+        [Fact]
+        public void PrintErrorDuringReviseChecksEndsThePrintAndKeepsTheCheck()
+        {
+            var check = CloseDay(program);
+            program.Clear();
+            BusFixture.Stop(program.Bus.Printer);
+            program.Expect("AvailabilityChanged False", 60);
+            program.Bus.StartPrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
+            program.ExpectAll("AvailabilityChanged True", "Idle");
+            try
+            {
+                program.ServiceMenu.InvokeOperation("ServiceCommand: PrintReviseChecks");
+                program.ExpectAll("AvailabilityChanged False", "Idle");
+                Assert.True(File.Exists(check));
+            }
+            finally
+            {
+                program.Clear();
+                BusFixture.Stop(program.Bus.Printer);
+                program.Bus.StartPrinter();
+            }
+            program.ExpectAll("AvailabilityChanged True", "Idle");
+            program.ServiceMenu.InvokeOperation("ServiceCommand: PrintReviseChecks");
+            ProgramFixture.WaitFor(() => !File.Exists(check), 60);
         }
 
         /// <summary>Runs CheckResume and gives the revise-check file named after the CloseDayShift's ERN.</summary>

@@ -319,6 +319,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                 {
                 serviceContext.Activated();
                 sharedData.InAdjusting = true;
+                sharedData.CurrentSessionId = adjastmentSession.Id;
                 });
             idle.AddEdge(cancelPayment, MoneyCollectorControllerEvents.CancelPayment);
             idle.AddEdge(retrunMoney, MoneyCollectorControllerEvents.ReturnMoney);
@@ -605,6 +606,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                 return;
                 }
 
+            sharedData.CurrentSessionId = sessionId;
             sharedData.TransactionInfo = new TransactionInfo(session.Info);
 
             stateMachine.CastEvent(MoneyCollectorControllerEvents.CancelPayment);
@@ -639,6 +641,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                 return;
                 }
 
+            sharedData.CurrentSessionId = sessionId;
             sharedData.TransactionInfo = new TransactionInfo(session.Info);
             sharedData.AdjustmentAmount = amount;
 

@@ -57,6 +57,7 @@ namespace DaltaFen.ObveFen.Core.Storage
 		{
 			log.DebugFormat("Входное воздействие: {0}", MethodInfo.GetCurrentMethod());
 			currentSession.Info = info.ToSerializableInfo();
+			SaveData();
 		}
 
 		public Session GetSession(int sessionId)

@@ -43,6 +43,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
             {
                 onDisable();
                 stateMachine.CastEvent(MoneyCollectorControllerEvents.ControllerDisable);
+                return;
             }
 
             stateMachine.CastEvent(MoneyCollectorControllerEvents.Initialized);

@@ -33,6 +33,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
         public void OnEnter()
         {
             printerController.ReviseCheckPrinted += printerController_ReviseCheckPrinted;
+            printerController.PrintingError += printerController_PrintingError;
             currentFileName = string.Empty;
             SendPrintCommand();
         }
@@ -42,6 +43,11 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
             if (currentFileName.IsNotNullNorEmpty())
                 fileSystem.DeleteFile(currentFileName);
             SendPrintCommand();
+        }
+
+        private void printerController_PrintingError()
+        {
+            stateMachine.CastEvent(MoneyCollectorControllerEvents.PrintReviseCheckError);
         }
 
         private void SendPrintCommand()
@@ -78,6 +84,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
         public void OnExit()
         {
             printerController.ReviseCheckPrinted -= printerController_ReviseCheckPrinted;
+            printerController.PrintingError -= printerController_PrintingError;
         }
 
         #endregion

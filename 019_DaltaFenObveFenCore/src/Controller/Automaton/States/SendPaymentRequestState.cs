@@ -51,7 +51,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
             }
             catch (System.Exception e)
             {
-                log.ErrorFormat("Во время отправки команды на оплату произошла ошибка.", e);
+                log.Error("Во время отправки команды на оплату произошла ошибка.", e);
                 throw;
             }
         }
