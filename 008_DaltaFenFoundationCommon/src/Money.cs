@@ -2,8 +2,8 @@
  * Stores money as a whole number of minor units with a numeric ISO 4217 currency code, and
  * converts it to decimal, double or text using a per-currency capacity. Arithmetic and comparisons
  * refuse to mix two different non-zero currency codes. Code 0 with amount 0 acts as an empty value
- * that addition and subtraction pass through. Equality and hashing both go through the text
- * "isoCode|amount".
+ * that addition and subtraction pass through. Equality compares both fields; hashing goes through
+ * the text "isoCode|amount".
  */
 using System;
 using System.Collections.Generic;
@@ -31,9 +31,8 @@ namespace DaltaFen.Foundation.Common
         public long amount;
         public static bool operator ==(Money operand1, Money operand2)
         {
-            // Compares the hashes of the "isoCode|amount" texts, so values with equal fields
-            // always compare equal.
-            return operand1.GetHashCode() == operand2.GetHashCode();
+            // Compares the fields themselves; equal fields also give equal hashes.
+            return operand1.isoCode == operand2.isoCode && operand1.amount == operand2.amount;
         }
 
         public static bool operator !=(Money operand1, Money operand2)

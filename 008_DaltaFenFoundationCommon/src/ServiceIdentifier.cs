@@ -45,9 +45,9 @@ namespace DaltaFen.Foundation.Common
             if (anotherIdentifier == null) 
                 return false;
          
-            // Compares the two identifiers through GetHashCode, which is built from the same Id
-            // and Description, so Equals and the hash always agree.
-            return GetHashCode() == anotherIdentifier.GetHashCode();
+            // Compares the same Id and Description texts that GetHashCode is built from, so Equals
+            // and the hash always agree.
+            return string.Format("{0}|{1}", Id, Description) == string.Format("{0}|{1}", anotherIdentifier.Id, anotherIdentifier.Description);
         }
 
         public override int GetHashCode()

@@ -43,9 +43,9 @@ namespace DaltaFen.Foundation.Common
             if (anotherIdentifier == null)
                 return false;
 
-            // Compares through GetHashCode, which is built from Id and Description, so Equals and
-            // the hash always agree.
-            return GetHashCode() == anotherIdentifier.GetHashCode();
+            // Compares the same key that GetHashCode is built from, so Equals and the hash always
+            // agree.
+            return string.Format("{0}|{1}", Id, Description) == string.Format("{0}|{1}", anotherIdentifier.Id, anotherIdentifier.Description);
         }
 
         public override int GetHashCode()

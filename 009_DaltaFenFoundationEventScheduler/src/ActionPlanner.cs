@@ -39,14 +39,17 @@ namespace DaltaFen.Foundation.EventScheduler20
 
         private void OnTimer(object state)
         {
+            Action current;
             lock (syncObj)
             {
-                var current = action;
+                current = action;
                 action = null;
-
-                if (current != null)
-                    current();
             }
+
+            // The action runs outside the lock, so a caller that plans or stops from another
+            // thread meanwhile does not wait for it.
+            if (current != null)
+                current();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             lock(syncObj)
             {
-                return schedulers.AsReadOnly();
+                return schedulers.ToList().AsReadOnly();
             }
         }
         
@@ -110,7 +110,11 @@ namespace DaltaFen.Foundation.EventScheduler20
                 }
 
                 var interval = nextSchedule.EventTime - now;
-                actionPlanner.PlanAction(() => ExecuteSchedule(nextSchedule), (int)interval.TotalMilliseconds);
+                // A timer waits at most int.MaxValue ms (about 24.8 days); a later time is planned again then.
+                if (interval.TotalMilliseconds > int.MaxValue)
+                    actionPlanner.PlanAction(CalculateNextEventTime, int.MaxValue);
+                else
+                    actionPlanner.PlanAction(() => ExecuteSchedule(nextSchedule), (int)interval.TotalMilliseconds);
             }
         }
 
@@ -120,14 +124,17 @@ namespace DaltaFen.Foundation.EventScheduler20
         /// <param name="schedule">Schedule to execute</param>
         private void ExecuteSchedule(ISchedule schedule)
         {
-            schedule.Action();
+            lock (syncObj)
+            {
+                schedule.Action();
 
-            if (schedule.IsInactive)
-                schedulers.Remove(schedule);
-            else
-                schedule.UpdateEventTime();
+                if (schedule.IsInactive)
+                    schedulers.Remove(schedule);
+                else
+                    schedule.UpdateEventTime();
 
-            CalculateNextEventTime();
+                CalculateNextEventTime();
+            }
         }
 
         private void StopActionPlanner()

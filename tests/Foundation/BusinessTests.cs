@@ -113,6 +113,15 @@ namespace DaltaFen.Tests.Foundation
         }
 
         [Fact]
+        public void Values_with_different_fields_differ_even_when_their_texts_share_a_string_hash()
+        {
+            // "643|47791" and "643|163527", "56831|Brisaro" and "62032|Brisaro" collide under Mono.
+            Assert.NotEqual(Rub(47791), Rub(163527));
+            Assert.NotEqual(new ServiceIdentifier("Brisaro", 56831), new ServiceIdentifier("Brisaro", 62032));
+            Assert.NotEqual(new SessionIdentifier("Brisaro", 56831), new SessionIdentifier("Brisaro", 62032));
+        }
+
+        [Fact]
         public void Sale_stuffing_fills_receipt_placeholders()
         {
             const string receipt = "<c>${SALE.CARDID.HEX}=${SALE.CARDID.DEC} ${SALE.CARDTYPE} ${SALE.SALESUM} +${SALE.INCREMENTSUM} =${SALE.BALANCE}</c>";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -14,6 +15,7 @@ using DaltaFen.Foundation.Common.Infrastructure.EventAggregator;
 using DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator;
 using DaltaFen.Foundation.Common.Infrastructure.PropertyPolling;
 using DaltaFen.Foundation.Common.Utils;
+using DaltaFen.Foundation.Common.Utils.Serialization;
 using DaltaFen.FrPrinter.Core;
 using Microsoft.Win32;
 using Xunit;
@@ -46,6 +48,13 @@ namespace DaltaFen.Tests.Foundation
                     }
                 }
             }
+        }
+
+        /// <summary>A nullable property that reads 1 once, then null.</summary>
+        public class OneThenNull
+        {
+            private int reads;
+            public int? Value { get { return reads++ == 0 ? 1 : (int?)null; } }
         }
 
         public class Handler
@@ -127,6 +136,31 @@ namespace DaltaFen.Tests.Foundation
             controller.StopAll();
 
             Assert.Equal(new object[] { 1, 2 }, new[] { handler.Seen.OldValue, handler.Seen.NewValue });
+        }
+
+        [Fact]
+        public void Poller_takes_null_as_the_expected_value_of_a_nullable_property()
+        {
+            var handler = new Handler();
+            var poller = new PropertyPoller(new PropertyPollerSettings(new OneThenNull(), "Value", 5) { ExpectedValue = null }, handler.OnValue);
+
+            poller.Start();
+            Assert.True(handler.Called.Wait(10000));
+            poller.Stop();
+
+            Assert.Null(handler.Seen.NewValue);
+        }
+
+        [Fact]
+        public void A_change_handler_may_stop_its_own_poller()
+        {
+            var stopped = new ManualResetEventSlim();
+            PropertyPoller poller = null;
+            poller = new PropertyPoller(new PropertyPollerSettings(new Scripted(0, 1), "Value", 5), (sender, e) => { poller.Stop(); stopped.Set(); });
+
+            poller.Start();
+
+            Assert.True(stopped.Wait(10000));
         }
 
         [Fact]
@@ -242,6 +276,16 @@ namespace DaltaFen.Tests.Foundation
         }
 
         [Fact]
+        public void Serializable_dictionary_survives_a_binary_round_trip()
+        {
+            var dictionary = new SerializableDictionary<string, int> { { "a", 1 } };
+
+            byte[] data = BinarySerializationHelper.Serialize(dictionary);
+
+            Assert.Equal(dictionary, BinarySerializationHelper.Deserialize<SerializableDictionary<string, int>>(data));
+        }
+
+        [Fact]
         public void Descriptive_enumeration_finds_members_by_value()
         {
             Assert.Equal(new[] { Coin.Ruble, Coin.Kopeck }, Coin.GetEnumMembers());
@@ -295,9 +339,26 @@ namespace DaltaFen.Tests.Foundation
         }
 
         [Fact]
+        public void Directory_context_on_an_existing_folder_keeps_it()
+        {
+            string folder = FileSystem.CreateTempDirectory();
+
+            CurrentDirectoryContext.Create(folder).Dispose();
+
+            Assert.True(Directory.Exists(folder));
+            Directory.Delete(folder);
+        }
+
+        [Fact]
         public void XPath_reader_reads_a_value_from_a_section_of_the_app_config()
         {
             Assert.Equal("app.config", new XPathConfigurationReader("DemoSettings").ReadParameterByXPath("Name"));
+        }
+
+        [Fact]
+        public void XPath_reader_signals_a_parameter_missing_from_the_section()
+        {
+            Assert.Throws<ConfigurationErrorsException>(() => new XPathConfigurationReader("DemoSettings").ReadParameterByXPath("Missing"));
         }
 
         [Fact]

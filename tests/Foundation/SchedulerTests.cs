@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DaltaFen.Foundation.Common.Infrastructure;
 using DaltaFen.Foundation.EventScheduler20;
 using Xunit;
@@ -67,6 +68,32 @@ namespace DaltaFen.Tests.Foundation
 
                 Assert.Equal(1, fired);
                 Assert.Empty(scheduler.GetSchedules());
+            }
+        }
+
+        [Fact]
+        public void A_schedule_may_be_added_while_the_planner_runs_another()
+        {
+            var firing = new ManualResetEventSlim();
+            var scheduler = new Scheduler(new ActionPlanner());
+            scheduler.AddSchedule(new OneTimeSchedule(() => { firing.Set(); Thread.Sleep(300); }, Now.AddMilliseconds(50)));
+
+            Assert.True(firing.Wait(10000));
+            Assert.True(Task.Run(() => scheduler.AddSchedule(new OneTimeSchedule(() => { }, Now.AddHours(1)))).Wait(10000));
+            Assert.Equal(Now.AddHours(1), scheduler.GetSchedules().Single().EventTime);
+            scheduler.Dispose();
+        }
+
+        [Fact]
+        public void A_schedule_a_month_ahead_waits_for_its_time()
+        {
+            int fired = 0;
+            using (var scheduler = new Scheduler(new ActionPlanner()))
+            {
+                scheduler.AddSchedule(new OneTimeSchedule(() => fired++, Now.AddDays(30)));
+
+                Assert.Equal(0, fired);
+                Assert.Single(scheduler.GetSchedules());
             }
         }
 

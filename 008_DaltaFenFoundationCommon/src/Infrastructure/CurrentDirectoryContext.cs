@@ -6,21 +6,23 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 	public class CurrentDirectoryContext: IDisposable
 	{
 		private readonly string cwd;
+		private readonly bool isTemporary;
 		public string CurrentDir { get; private set; }
 
 		public static CurrentDirectoryContext CreateTmp()
 		{
-			return new CurrentDirectoryContext(FileSystem.CreateTempDirectory());
+			return new CurrentDirectoryContext(FileSystem.CreateTempDirectory(), true);
 		}
 
 		public static CurrentDirectoryContext Create(string directory)
 		{
-			return new CurrentDirectoryContext(directory);
+			return new CurrentDirectoryContext(directory, false);
 		}
 
-		private CurrentDirectoryContext(string directory)
+		private CurrentDirectoryContext(string directory, bool isTemporary)
 		{
 			CurrentDir = directory;
+			this.isTemporary = isTemporary;
 			cwd = Environment.CurrentDirectory;
 			Environment.CurrentDirectory = CurrentDir;
 		}
@@ -28,7 +30,8 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 		public void Dispose()
 		{
 			Environment.CurrentDirectory = cwd;
-			Directory.Delete(CurrentDir, true);
+			if (isTemporary)
+				Directory.Delete(CurrentDir, true);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -18,6 +19,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 		public SerializableDictionary(IDictionary<TKey, TValue> source) : base(source)
 		{
 
+		}
+
+		protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
 		}
 
 		public XmlSchema GetSchema()

@@ -36,7 +36,7 @@ namespace DaltaFen.Foundation.Common.BusinessObjects.PriceManagement
                 throw new ApplicationException("From = [" + From + "] is more then To = [" + To + "]");
             }
 
-            if ((From == To) && !IncludeUpperBound)
+            if ((From == To) && !IncludeLowerBound && !IncludeUpperBound)
             {
                 throw new ApplicationException("Boundaries are not included and From and To are equal");
             }

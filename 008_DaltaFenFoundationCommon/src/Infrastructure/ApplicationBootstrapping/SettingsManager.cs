@@ -164,6 +164,11 @@ namespace DaltaFen.Foundation.Common.Infrastructure.ApplicationBootstrapping
 				configurationManager.FetchConfigurationSection<T>();
 				return true;
 			}
+			catch (CustomConfigurationException)
+			{
+				// The section is there but fails to load: LoadConfig reports the cause.
+				return true;
+			}
 			catch (Exception)
 			{
 				return false;

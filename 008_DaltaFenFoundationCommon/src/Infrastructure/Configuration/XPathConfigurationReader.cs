@@ -60,11 +60,14 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
         {
             XPathExpression parameterXPathExpression = sectionNavigator.Compile(parameterXPathInsideSection);
             // A node-set query returns the string value of its first matching node. For example,
-            // "item/@key" yields the text of the first such attribute.
+            // "item/@key" yields the text of the first such attribute; a query matching no node throws.
             if (parameterXPathExpression.ReturnType == XPathResultType.NodeSet)
             {
                 XPathNodeIterator nodeIterator = sectionNavigator.Select(parameterXPathExpression);
-                nodeIterator.MoveNext();
+                if (!nodeIterator.MoveNext())
+                {
+                    throw new ConfigurationErrorsException("Параметр '" + parameterXPathInsideSection + "' не найден в секции конфигурации");
+                }
 
                 return nodeIterator.Current.ToString();
             }

@@ -44,8 +44,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
 		private byte[] ToBytes()
 		{
 			byte[] data = Serialize();
+			// An odd last byte is summed with a zero pad byte.
+			Array.Resize(ref data, PacketSize + PacketSize % 2);
 
-			ushort[] dataToCheckSum = new ushort[PacketSize / 2];
+			ushort[] dataToCheckSum = new ushort[data.Length / 2];
 
 			int offset = 0;
 			for (int i = 0; i < dataToCheckSum.Length; i++)

@@ -30,15 +30,16 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
             IPEndPoint targetEndPoint = GetTargetEndPoint(hostName);
 		    EndPoint sourceEndPoint = GetSourceEndPoint();
 
+		    Socket pingSocket = null;
 		    try
 		    {
-			var pingSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Icmp);
+			pingSocket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Icmp);
 
 			pingSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, pingTimeout);
 			pingSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, pingTimeout);
 			int sendTime = SendRequest(pingSocket, byteSendBuffer, targetEndPoint);
 
-			int receiveTime = ReadResponse(pingSocket, sourceEndPoint);
+			int receiveTime = ReadResponse(pingSocket, sourceEndPoint, targetEndPoint.Address);
 
 			int result = (receiveTime == SocketError) ? SocketError : receiveTime - sendTime;
 
@@ -51,6 +52,11 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
 		    {
 			    throw new NetworkException("Error occured while sending ping to " + targetEndPoint + " from " +
 									    sourceEndPoint, e);
+		    }
+		    finally
+		    {
+			    if (pingSocket != null)
+				    pingSocket.Close();
 		    }
 	    }
 
@@ -65,7 +71,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
 		    return sendTime;
 	    }
 
-	    private int ReadResponse(Socket pingSocket, EndPoint sourceEndPoint)
+	    private int ReadResponse(Socket pingSocket, EndPoint sourceEndPoint, IPAddress targetAddress)
 	    {
 		    int receiveTime;
 		    while(true)
@@ -82,7 +88,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
 					    return SocketError;
 				    }
 
-				    if(bytesCountReceive == 0)
+				    // A raw socket gets every ICMP packet of the host, the echo request to loopback
+				    // included: only an echo reply (type 0, after the IP header) from the target counts.
+				    if(bytesCountReceive == 0 || receiveBuffer[(receiveBuffer[0] & 0x0F) * 4] != 0 ||
+				       !((IPEndPoint)sourceEndPoint).Address.Equals(targetAddress))
 				    {
 					    continue;
 				    }

@@ -154,7 +154,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
             oldValue = ReadTargetProperty(out success);
 
             bool readingSuccessful = success || settings.IgnorePropertyReadingFailures;
-            while (readingSuccessful && !isStopped)
+            while (readingSuccessful && !isStopped && monitoringThread == Thread.CurrentThread)
             {
                 Thread.Sleep(Timeout);
 
@@ -190,7 +190,9 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
                 }
             }
 
-            pollerState = PropertyPollerState.Crashed;
+            // Stop, or Start called from a change handler, sets the state itself.
+            if (!isStopped && monitoringThread == Thread.CurrentThread)
+                pollerState = PropertyPollerState.Crashed;
         }
         
         public override void Start()
@@ -208,7 +210,9 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
         {
             isStopped = true;
 
-            if (monitoringThread.IsNotNull())
+            // A change handler that stops or restarts its poller runs on the monitoring thread,
+            // which then ends by itself once the handler returns.
+            if (monitoringThread.IsNotNull() && monitoringThread != Thread.CurrentThread)
             {
                 monitoringThread.Join();
             }

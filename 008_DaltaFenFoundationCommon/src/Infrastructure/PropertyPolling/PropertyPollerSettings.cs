@@ -92,6 +92,13 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
 
             property = this.target.GetType().GetProperty(propertyName);
 
+            if (property == null)
+            {
+                throw new ArgumentException(
+                    String.Format("Object of type '{0}' has no property with name '{1}'", target.GetType().Name,
+                                  propertyName), "propertyName");
+            }
+
             SetDefaultValues();
         }
 
@@ -167,7 +174,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
             set
             {
                 if (value is UnspecifiedValue ||
-                    value == null && !property.PropertyType.IsValueType ||
+                    value == null && (!property.PropertyType.IsValueType || Nullable.GetUnderlyingType(property.PropertyType) != null) ||
                     value != null && property.PropertyType.IsAssignableFrom(value.GetType()))
                 {
                     expectedChangeFromValue = value;
@@ -188,7 +195,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
             set
             {
                 if (value is UnspecifiedValue ||
-                                    value == null && !property.PropertyType.IsValueType ||
+                                    value == null && (!property.PropertyType.IsValueType || Nullable.GetUnderlyingType(property.PropertyType) != null) ||
                                     value != null && property.PropertyType.IsAssignableFrom(value.GetType()))
                 {
                     expectedValue = value;

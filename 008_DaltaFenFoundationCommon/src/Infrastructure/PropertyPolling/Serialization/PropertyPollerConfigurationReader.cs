@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -179,14 +180,14 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
         {
             var results = new List<string>();
 
-            foreach (var node in xmlNode.ChildNodes)
+            foreach (var node in xmlNode.ChildNodes.Cast<XmlNode>().Concat(xmlNode.Attributes.Cast<XmlNode>()))
             {
                 if (node is XmlElement)
                 {
                     var e = node as XmlElement;
 
                     if (e.Name != "fromValue" && e.Name != "toValue" && e.Name != "timeout" && e.Name != "handler" &&
-                        e.Name != "asyncHandling")
+                        e.Name != "asyncHandling" && e.Name != "ignoreErrors")
                     {
                         results.Add(e.Name);
                     }
@@ -264,6 +265,11 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
                     {
                         var valueReader = new ValueReader(element, typeof (bool));
                         AsyncEventHandlingReader = valueReader;
+                    }
+
+                    if (element.Name == "ignoreErrors")
+                    {
+                        IgnoreErrors = (bool) new ValueReader(element, typeof (bool)).ReadValue();
                     }
                 }
             }

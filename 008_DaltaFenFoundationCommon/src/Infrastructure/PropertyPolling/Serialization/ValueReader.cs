@@ -346,7 +346,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
             ConstructorInfo info = objectType.GetConstructor(new[] { typeof(string) });
             if (info != null)
             {
-                return info.Invoke(new object[] { localValueString });
+                return obj = info.Invoke(new object[] { localValueString });
             }
 
             throw new Exception("");
