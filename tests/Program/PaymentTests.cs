@@ -22,6 +22,16 @@ namespace DaltaFen.Tests.Program
                 p.Expect(prefix, 60);
         }
 
+        /// <summary>Stops the fiscal printer and starts it again with env, waiting until the program has followed both.</summary>
+        public static void ReplacePrinter(this ProgramFixture p, IDictionary<string, string> env = null)
+        {
+            p.Clear();
+            BusFixture.Stop(p.Bus.Printer);
+            p.Expect("AvailabilityChanged False", 60);
+            p.Bus.StartPrinter(env);
+            p.ExpectAll("AvailabilityChanged True", "Idle");
+        }
+
         /// <summary>BeginDeposit with a fixed sum; returns the session id once the receipt is printed and the machine is Idle.</summary>
         public static string FixedPayment(this ProgramFixture p, long sum, bool adjustable)
         {
@@ -140,22 +150,14 @@ namespace DaltaFen.Tests.Program
         [Fact]
         public void AvailabilityFollowsThePrinter()
         {
-            p.Clear();
-            BusFixture.Stop(p.Bus.Printer);
-            p.Expect("AvailabilityChanged False", 60);
-            p.Bus.StartPrinter();
-            p.ExpectAll("AvailabilityChanged True", "Idle");
+            p.ReplacePrinter();
             Assert.True(p.ServiceMenu.ServiceAvailable);
         }
 
         [Fact]
         public void PrintErrorDuringAPaymentDisablesTheService()
         {
-            p.Clear();
-            BusFixture.Stop(p.Bus.Printer);
-            p.Expect("AvailabilityChanged False", 60);
-            p.Bus.StartPrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
-            p.ExpectAll("AvailabilityChanged True", "Idle");
+            p.ReplacePrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
             try
             {
                 p.MoneyCollector.BeginDeposit(Pay.Rub(100), Pay.Rub(100));

@@ -73,11 +73,7 @@ namespace DaltaFen.Tests.Program
         public void PrintErrorDuringReviseChecksEndsThePrintAndKeepsTheCheck()
         {
             var check = CloseDay(program);
-            program.Clear();
-            BusFixture.Stop(program.Bus.Printer);
-            program.Expect("AvailabilityChanged False", 60);
-            program.Bus.StartPrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
-            program.ExpectAll("AvailabilityChanged True", "Idle");
+            program.ReplacePrinter(new Dictionary<string, string> { { "FISCAL_PRINTER_FAIL", "1" } });
             try
             {
                 program.ServiceMenu.InvokeOperation("ServiceCommand: PrintReviseChecks");
