@@ -7,7 +7,7 @@ set -eu
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 RUN_DIR="${RUN_DIR:-$ROOT/run}"
 PORT=62501   # the terminal port in 018/MoneyCollectorControllerSettings.xml
-CLI="$ROOT/018_DaltaFenObveFenCli/bin/Debug"
+CLI="$ROOT/DaltaFen.ObveFen.Cli/bin/Debug"
 mkdir -p "$RUN_DIR/config/ObveFen" "$RUN_DIR/logs" "$RUN_DIR/data/ObveFen"
 cd "$RUN_DIR"
 PIDS=()

@@ -48,7 +48,7 @@ namespace DaltaFen.Tests.Program
                 "</ConnectionSettings></MoneyCollectorControllerSettings>", Encoding.Unicode);
             terminal = Bus.Start(BusFixture.Stub("Terminal"), port + " \"" + TerminalLog + "\"", "ready", terminalEnv);
 
-            var exe = Path.Combine(BusFixture.Root, "018_DaltaFenObveFenCli", "bin", "Debug", "DaltaFen.ObveFen.Cli.exe");
+            var exe = Path.Combine(BusFixture.Root, "DaltaFen.ObveFen.Cli", "bin", "Debug", "DaltaFen.ObveFen.Cli.exe");
             Program = Bus.Start(exe, "", null, new Dictionary<string, string>
                                                    {
                                                        { "Product.ConfigsPath", Path.Combine(RunDir, "config") },
