@@ -106,15 +106,13 @@ namespace LoggingFoundation.Adapters.Log4Net
             var filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Log4NetDllName);
             if (!File.Exists(filePath)) return null;
             var bytes = File.ReadAllBytes(filePath);
-            var assembly = AppDomain.CurrentDomain.Load(bytes);
-            return assembly;
+            return AppDomain.CurrentDomain.Load(bytes);
         }
 
         private static Assembly TryGetAssemblyFromAppDomain()
         {
-            var assembly = AppDomain.CurrentDomain.GetAssemblies()
+            return AppDomain.CurrentDomain.GetAssemblies()
                           .FirstOrDefault(x => x.GetName().Name == "log4net");
-            return assembly;
         }
 
         private static ILogFactory BuildFactory(Assembly assembly)
