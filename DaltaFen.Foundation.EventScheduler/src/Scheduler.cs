@@ -12,7 +12,7 @@ namespace DaltaFen.Foundation.EventScheduler20
     public class Scheduler : IDisposable
     {
         private readonly IActionPlanner actionPlanner;
-        private readonly List<ISchedule> schedulers = new List<ISchedule>();
+        private readonly List<ISchedule> schedules = new List<ISchedule>();
         private readonly object syncObj = new object();
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             lock(syncObj)
             {
-                return schedulers.ToList().AsReadOnly();
+                return schedules.ToList().AsReadOnly();
             }
         }
         
@@ -40,11 +40,11 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             lock (syncObj)
             {
-                if (schedulers.Contains(schedule)) return;
+                if (schedules.Contains(schedule)) return;
 
                 StopActionPlanner();
 
-                schedulers.Add(schedule);
+                schedules.Add(schedule);
 
                 CalculateNextEventTime();
             }
@@ -58,11 +58,11 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             lock (syncObj)
             {
-                if (!schedulers.Contains(schedule)) return;
+                if (!schedules.Contains(schedule)) return;
 
                 StopActionPlanner();
 
-                schedulers.Remove(schedule);
+                schedules.Remove(schedule);
 
                 CalculateNextEventTime();
             }
@@ -76,7 +76,7 @@ namespace DaltaFen.Foundation.EventScheduler20
             lock (syncObj)
             {
                 StopActionPlanner();
-                schedulers.Clear();
+                schedules.Clear();
             }
         }
 
@@ -92,9 +92,9 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             lock (syncObj)
             {
-                if (schedulers.Count == 0) return;
+                if (schedules.Count == 0) return;
 
-                var nextSchedule = schedulers.OrderBy(x => x.EventTime).First();
+                var nextSchedule = schedules.OrderBy(x => x.EventTime).First();
 
                 var now = DaltaFen.Foundation.Common.Infrastructure.SystemTime.Now();
                 if (nextSchedule.IsInactive)
@@ -129,7 +129,7 @@ namespace DaltaFen.Foundation.EventScheduler20
                 schedule.Action();
 
                 if (schedule.IsInactive)
-                    schedulers.Remove(schedule);
+                    schedules.Remove(schedule);
                 else
                     schedule.UpdateEventTime();
 
