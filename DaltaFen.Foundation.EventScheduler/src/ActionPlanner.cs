@@ -17,11 +17,11 @@ namespace DaltaFen.Foundation.EventScheduler20
 
                 if (timer == null)
                 {
-                    timer = new Timer(OnTimer, null, interval, -1);
+                    timer = new Timer(OnTimer, null, interval, Timeout.Infinite);
                 }
                 else
                 {
-                    timer.Change(interval, -1);
+                    timer.Change(interval, Timeout.Infinite);
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace DaltaFen.Foundation.EventScheduler20
         {
             Action = action;
 
-            var now = DaltaFen.Foundation.Common.Infrastructure.SystemTime.Now();
+            var now = SystemTime.Now();
             EventTime = new DateTime(now.Year, now.Month, now.Day, eventTime.Hour, eventTime.Minute, eventTime.Second);
 
             var daysParser = DaysOfWeek.FromString(days);

@@ -70,7 +70,7 @@ namespace DaltaFen.Foundation.EventScheduler20
                       daysParser.IsEnabled(x) &&
                         x.TimeOfDay >= from &&
                         x.TimeOfDay <= to &&
-                        x >= DaltaFen.Foundation.Common.Infrastructure.SystemTime.Now();
+                        x >= SystemTime.Now();
             dateManager = new DateManager(x => x.Add(interval), constraint);
 
             if (!constraint(EventTime))

@@ -96,7 +96,7 @@ namespace DaltaFen.Foundation.EventScheduler20
 
                 var nextSchedule = schedules.OrderBy(x => x.EventTime).First();
 
-                var now = DaltaFen.Foundation.Common.Infrastructure.SystemTime.Now();
+                var now = SystemTime.Now();
                 if (nextSchedule.IsInactive)
                 {
                     RemoveSchedule(nextSchedule);
