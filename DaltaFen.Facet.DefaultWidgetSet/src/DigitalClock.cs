@@ -30,7 +30,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
 
         public TextAlignment Alignment
         {
-            get { return (TextAlignment)viewModel.Alignment; }
+            get { return viewModel.Alignment; }
             set { viewModel.Alignment.Value = value; }
         }
 
@@ -87,13 +87,13 @@ namespace DaltaFen.Facet.DefaultWidgetSet
 
         public System.Windows.FontWeight FontWeight
         {
-            get { return (System.Windows.FontWeight)viewModel.FontWeight; }
+            get { return viewModel.FontWeight; }
             set { viewModel.FontWeight.Value = value; }
         }
 
         public System.Windows.FontStyle FontStyle
         {
-            get { return (System.Windows.FontStyle)viewModel.FontStyle; }
+            get { return viewModel.FontStyle; }
             set { viewModel.FontStyle.Value = value; }
         }
     }

@@ -31,7 +31,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
 
         public bool InputEnabled
         {
-            get { return (bool)canEnterSymbol; }
+            get { return canEnterSymbol; }
             set { canEnterSymbol.Value = value; }
         }
 
