@@ -45,31 +45,31 @@ namespace DaltaFen.Facet.DefaultWidgetSet
             foreach (var layout in Layouts)
             {
                 var buttons = new List<KeyboardButtonViewModel>();
-                foreach (var button in layout.Keys)
+                foreach (var key in layout.Keys)
                 {
-                    var res = new PressableButton
+                    var button = new PressableButton
                     {
                         TextOverImages = Visibility.Visible,
-                        Text = button.Text,
-                        NormalImage = LoadIfExists(button.NormalImage, resourceManager) ?? defaultNormalImage,
-                        PressedImage = LoadIfExists(button.PressedImage, resourceManager) ?? defaultPressedImage,
-                        DisabledImage = LoadIfExists(button.DisabledImage, resourceManager) ?? defaultDisabledImage,
-                        LogoImage = LoadIfExists(button.LogoImage, resourceManager),
-                        Width = button.Width ?? DefaultWidth ?? double.NaN,
-                        Height = button.Height ?? DefaultHeight ?? double.NaN
+                        Text = key.Text,
+                        NormalImage = LoadIfExists(key.NormalImage, resourceManager) ?? defaultNormalImage,
+                        PressedImage = LoadIfExists(key.PressedImage, resourceManager) ?? defaultPressedImage,
+                        DisabledImage = LoadIfExists(key.DisabledImage, resourceManager) ?? defaultDisabledImage,
+                        LogoImage = LoadIfExists(key.LogoImage, resourceManager),
+                        Width = key.Width ?? DefaultWidth ?? double.NaN,
+                        Height = key.Height ?? DefaultHeight ?? double.NaN
                     };
-                    res.SetValue(Canvas.LeftProperty, button.X);
-                    res.SetValue(Canvas.TopProperty, button.Y);
-                    var fontSize = button.FontSize ?? DefaultFontSize;
+                    button.SetValue(Canvas.LeftProperty, key.X);
+                    button.SetValue(Canvas.TopProperty, key.Y);
+                    var fontSize = key.FontSize ?? DefaultFontSize;
                     if (fontSize.HasValue)
                     {
-                        res.FontSize = fontSize.Value;
+                        button.FontSize = fontSize.Value;
                     }
-                    res.FontFamily = new System.Windows.Media.FontFamily(button.FontFamily ?? DefaultFontFamily ?? "Tahoma");
-                    res.Command = button.Action.ToButton(onSymbolPressed, canEnterSymbol, onBackspace, onClear, onChangeLayout);
-                    var color = ColorParser.ParseString(button.Foreground ?? DefaultForeground ?? "Black");
-                    res.Foreground = new System.Windows.Media.SolidColorBrush(color.ToMediaColor()).FreezeIt();
-                    buttons.Add(new KeyboardButtonViewModel { Button = res, X = button.X, Y = button.Y });
+                    button.FontFamily = new System.Windows.Media.FontFamily(key.FontFamily ?? DefaultFontFamily ?? "Tahoma");
+                    button.Command = key.Action.ToButton(onSymbolPressed, canEnterSymbol, onBackspace, onClear, onChangeLayout);
+                    var color = ColorParser.ParseString(key.Foreground ?? DefaultForeground ?? "Black");
+                    button.Foreground = new System.Windows.Media.SolidColorBrush(color.ToMediaColor()).FreezeIt();
+                    buttons.Add(new KeyboardButtonViewModel { Button = button, X = key.X, Y = key.Y });
                 }
 
                 result[layout.Name] = buttons.ToArray();

@@ -19,7 +19,7 @@ namespace DaltaFen.Facet.DefaultWidgetSet
 
         public event Action BackspaceClicked = () => { };
         public event Action ClearClicked = () => { };
-        public event Action<string> SymbolClicked = d => { };
+        public event Action<string> SymbolClicked = symbol => { };
 
         public Keyboard(string name, IResourceManager resourceManager)
             : base(name, new KeyboardView())
