@@ -9,7 +9,6 @@
  */
 using System;
 using System.Drawing;
-using DaltaFen.Facet.DefaultWidgetSet.Extensions;
 using DaltaFen.Facet.WidgetInterface;
 using DaltaFen.Facet.WidgetInterface.Resources;
 using System.Windows;

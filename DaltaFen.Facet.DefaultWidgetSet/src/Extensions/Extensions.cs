@@ -1,4 +1,0 @@
-// TextBox.cs imports this namespace but uses nothing from it.
-namespace DaltaFen.Facet.DefaultWidgetSet.Extensions
-{
-}
