@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
-using DaltaFen.Facet.Shared.Resources.Layouts;
 using DaltaFen.Facet.Shared.Infrastructure;
 using DaltaFen.Facet.Shared.Utils;
 

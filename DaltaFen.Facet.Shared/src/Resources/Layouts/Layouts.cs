@@ -1,4 +1,0 @@
-// Keyboard-layout resources; KeyboardView.xaml.cs imports this namespace but uses nothing from it.
-namespace DaltaFen.Facet.Shared.Resources.Layouts
-{
-}
