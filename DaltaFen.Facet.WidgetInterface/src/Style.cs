@@ -20,10 +20,10 @@ namespace DaltaFen.Facet.WidgetInterface
             Initialize(styleSource);
         }
 
-        public void Initialize(StyleSource styleSource1)
+        public void Initialize(StyleSource styleSource)
         {
-            this.CurrentStyleSource = styleSource1;
-            GetParent(styleSource1);
+            this.CurrentStyleSource = styleSource;
+            GetParent(styleSource);
             MergeProperties();
         }
 
@@ -52,11 +52,11 @@ namespace DaltaFen.Facet.WidgetInterface
             Name = OriginalNode.Attributes[StyleNameAttribute].InnerText;
         }
 
-        private void GetParent(StyleSource styleSource1)
+        private void GetParent(StyleSource styleSource)
         {
             if (OriginalNode.Attributes[StyleExtendsAttribute] == null) return;
             string parentName = OriginalNode.Attributes[StyleExtendsAttribute].InnerText;
-            Parent = styleSource1.GetStyle(parentName) ?? InitialStyleSource.GetStyle(parentName);
+            Parent = styleSource.GetStyle(parentName) ?? InitialStyleSource.GetStyle(parentName);
             if (Parent == null)
             {
                 throw new System.ApplicationException("Не найден стиль " + parentName + " расширяемый стилем " + Name);
@@ -68,8 +68,7 @@ namespace DaltaFen.Facet.WidgetInterface
             var properties = new Dictionary<string, XmlElement>();
             foreach (XmlElement property in XmlHelper.GetElements(OriginalNode))
             {
-                string k = property.Name;
-                properties[k] = property;
+                properties[property.Name] = property;
             }
             DefinedProperties = properties;
         }
@@ -83,7 +82,7 @@ namespace DaltaFen.Facet.WidgetInterface
                 return;
             }
             var primitiveProperties = new Dictionary<string, XmlElement>();
-            var propertyValues1 = new Dictionary<string, object>();
+            var keptPropertyValues = new Dictionary<string, object>();
             foreach (var property in Parent.Properties)
             {
                 primitiveProperties[property.Key] = property.Value;
@@ -94,11 +93,11 @@ namespace DaltaFen.Facet.WidgetInterface
                 primitiveProperties[property.Key] = property.Value;
                 if (propertyValues.ContainsKey(property.Key))
                 {
-                    propertyValues1[property.Key] = propertyValues[property.Key];
+                    keptPropertyValues[property.Key] = propertyValues[property.Key];
                 }
             }
             Properties = primitiveProperties;
-            propertyValues = propertyValues1;
+            propertyValues = keptPropertyValues;
         }
 
         public bool ContainsProperty(string name)
