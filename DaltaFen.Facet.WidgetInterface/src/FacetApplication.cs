@@ -52,6 +52,6 @@ namespace DaltaFen.Facet.WidgetInterface
 
         private static SynchronizationContext syncContext;
 
-        public static Action<string, Exception> OnException = (l, m) => { };
+        public static Action<string, Exception> OnException = (message, exception) => { };
     }
 }

@@ -44,16 +44,16 @@ namespace DaltaFen.Facet.WidgetInterface
             if (obj == null)
                 return false;
 
-            var ebvObj = obj as ScanCode;
-            if (ebvObj == null)
+            var other = obj as ScanCode;
+            if (other == null)
             {
                 return false;
             }
 
-            return Code == ebvObj.Code
-                && Shift == ebvObj.Shift
-                && Alt == ebvObj.Alt
-                && Ctrl == ebvObj.Ctrl;
+            return Code == other.Code
+                && Shift == other.Shift
+                && Alt == other.Alt
+                && Ctrl == other.Ctrl;
         }
         #endregion
 
