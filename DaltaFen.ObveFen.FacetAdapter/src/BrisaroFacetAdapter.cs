@@ -52,7 +52,7 @@ namespace DaltaFen.ObveFen.FacetAdapter
         public override void Initialize(IRootFrame rootFrame, IInterfaceBuilder interfaceBuilder, ActionLogging.IActionLogger actionLogger)
         {
             base.Initialize(rootFrame, interfaceBuilder,actionLogger);
-            nbPaymentSum = Widgets[2].GetChildWidget("nbPaymentSum") as ITextDisplay;
+            nbPaymentSum = Widgets[(int)Screens.EnterPaymentSum].GetChildWidget("nbPaymentSum") as ITextDisplay;
             GetNumPad();
             
         }
@@ -60,7 +60,7 @@ namespace DaltaFen.ObveFen.FacetAdapter
         //Добавлено для отображения суммы списывания
         private void GetNumPad()
         {
-            nPad = Widgets[2].GetChildWidget("nPad") as IInputSource;
+            nPad = Widgets[(int)Screens.EnterPaymentSum].GetChildWidget("nPad") as IInputSource;
 
             if (nPad.IsNull()) throw new ApplicationException("Input source was not found. Element name nPad.");
             if (nbPaymentSum.IsNull()) throw new ArgumentException("Text display was not found. Element name nbPaymentSum.");
@@ -206,7 +206,7 @@ namespace DaltaFen.ObveFen.FacetAdapter
             Sync(()=> 
             {
                 log.DebugFormat("Входное воздействие {0}, message: {1}", MethodInfo.GetCurrentMethod().Name,message);
-                var lblInfoMessage = Widgets[5].GetChildWidget("tbTerminalInfoMessage") as ITextDisplay;
+                var lblInfoMessage = Widgets[(int)Screens.ShowTerminalInfoMessage].GetChildWidget("tbTerminalInfoMessage") as ITextDisplay;
                 if (lblInfoMessage.IsNotNull())
                     lblInfoMessage.Text = message;
 
@@ -241,7 +241,7 @@ namespace DaltaFen.ObveFen.FacetAdapter
             Sync(() =>
                      {
                          log.Debug("Входное воздействие " + MethodInfo.GetCurrentMethod().Name);
-                         var lblInfoMessage =Widgets[4].GetChildWidget("tbInfoMessage") as ITextDisplay;
+                         var lblInfoMessage =Widgets[(int)Screens.ShowInfoMessage].GetChildWidget("tbInfoMessage") as ITextDisplay;
                          if (lblInfoMessage.IsNotNull())
                              lblInfoMessage.Text = message;
 
