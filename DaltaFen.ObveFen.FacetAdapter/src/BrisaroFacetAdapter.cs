@@ -65,9 +65,9 @@ namespace DaltaFen.ObveFen.FacetAdapter
             if (nPad.IsNull()) throw new ApplicationException("Input source was not found. Element name nPad.");
             if (nbPaymentSum.IsNull()) throw new ArgumentException("Text display was not found. Element name nbPaymentSum.");
 
-            nPad.SymbolClicked+= x =>
+            nPad.SymbolClicked+= symbol =>
             {
-                nbPaymentSum.Text = nbPaymentSum.Text + x;
+                nbPaymentSum.Text = nbPaymentSum.Text + symbol;
             };
 
             nPad.ClearClicked+=() =>
@@ -269,10 +269,10 @@ namespace DaltaFen.ObveFen.FacetAdapter
 
         private void DeactivateFacetAdapter()
         {
-            var copyService = service;
+            var presenter = service;
             service = null;
 
-            if (copyService == null)
+            if (presenter == null)
                 return;
 
             SetBackgroundVisibilityTo(false);
@@ -281,7 +281,6 @@ namespace DaltaFen.ObveFen.FacetAdapter
             try
             {
                 log.Debug("Отпись от событий IBrisaroPresenter начата");
-                var presenter = copyService;
                 if (presenter != null)
                 {
                     presenter.OnActivated -= service_OnActivated;
