@@ -18,14 +18,14 @@ namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
 
         public ControlBinder<TModel> ToClickOf(Button button)
         {
-            var b = new ButtonClickBinding<TModel>(button, Action, Binder.Model);
-            return Bind(b);
+            var binding = new ButtonClickBinding<TModel>(button, Action, Binder.Model);
+            return Bind(binding);
         }
 
         public ControlBinder<TModel> ToClickOf(LinkLabel button)
         {
-            var b = new LinkButtonClickBinding<TModel>(button, Action, Binder.Model);
-            return Bind(b);
+            var binding = new LinkButtonClickBinding<TModel>(button, Action, Binder.Model);
+            return Bind(binding);
         }
 
         private ControlBinder<TModel> Bind(IControlBinding propertyBinder)

@@ -27,58 +27,58 @@ namespace DaltaFen.Foundation.Presentation.WinForms.DataBinding
             return Bind(textPropertyBinding);
         }
 
-        public ControlBinder<TModel> To(RichTextBox box1)
+        public ControlBinder<TModel> To(RichTextBox control)
         {
-            var textPropertyBinding = new TextPropertyBinding<TModel>(box1, Property, Binder.Model);
+            var textPropertyBinding = new TextPropertyBinding<TModel>(control, Property, Binder.Model);
             return Bind(textPropertyBinding);
         }
 
-        public ControlBinder<TModel> To(ComboBox box1)
+        public ControlBinder<TModel> To(ComboBox control)
         {
-            var b = new ComboBoxBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new ComboBoxBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> To(DateTimePicker box1)
+        public ControlBinder<TModel> To(DateTimePicker control)
         {
-            var b = new DatePickerBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new DatePickerBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> ToItemsOf(ComboBox box1)
+        public ControlBinder<TModel> ToItemsOf(ComboBox control)
         {
-            var b = new ComboBoxItemsBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new ComboBoxItemsBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> ToNullable(DateTimePicker box1)
+        public ControlBinder<TModel> ToNullable(DateTimePicker control)
         {
-            var b = new DatePickerNullableBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new DatePickerNullableBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> To(NumericUpDown box1)
+        public ControlBinder<TModel> To(NumericUpDown control)
         {
-            var b = new NumBoxBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new NumBoxBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> To(CheckBox box1)
+        public ControlBinder<TModel> To(CheckBox control)
         {
-            var b = new CheckBoxBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new CheckBoxBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> ToEnablinessOf(Control box1)
+        public ControlBinder<TModel> ToEnablinessOf(Control control)
         {
-            var b = new ControlEnablinessBinding<TModel>(box1, Property, Binder.Model);
-            return Bind(b);
+            var binding = new ControlEnablinessBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
-        public ControlBinder<TModel> To(PictureBox pb)
+        public ControlBinder<TModel> To(PictureBox control)
         {
-            var b = new PictureBoxBinding<TModel>(pb, Property, Binder.Model);
-            return Bind(b);
+            var binding = new PictureBoxBinding<TModel>(control, Property, Binder.Model);
+            return Bind(binding);
         }
 
         private ControlBinder<TModel> Bind(IControlBinding controlBinding)
