@@ -92,20 +92,20 @@ namespace DaltaFen.Foundation.ServiceInterface
                     {
                         foreach (var mapping in propertyMapping)
                         {
-                            var d = mapping.Value;
-                            if (d.Third())
+                            var registration = mapping.Value;
+                            if (registration.Third())
                             {
-                                properties.UpdateProperty(d.First(), mapping.Key, d.Second);
+                                properties.UpdateProperty(registration.First(), mapping.Key, registration.Second);
                                 properties.SetPropertyAvailability(mapping.Key, true);
                             }
                         }
 
                         foreach (var mapping in operationMapping)
                         {
-                            var d = mapping.Value;
-                            if (d.Third())
+                            var registration = mapping.Value;
+                            if (registration.Third())
                             {
-                                properties.UpdateProperty(d.First, mapping.Key, d.Second);
+                                properties.UpdateProperty(registration.First, mapping.Key, registration.Second);
                                 properties.SetPropertyAvailability(mapping.Key, true);
                             }
                         }
