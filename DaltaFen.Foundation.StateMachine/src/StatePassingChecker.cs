@@ -63,8 +63,8 @@ namespace DaltaFen.Foundation.StateMachine
 				throw new Exception("Не задан список состояний, прохождение которых мы проверяем.");
 			}
 
-			var endTime = DateTime.Now;
-			while (DateTime.Now < endTime.AddMilliseconds(timeoutInMillisecond))
+			var startTime = DateTime.Now;
+			while (DateTime.Now < startTime.AddMilliseconds(timeoutInMillisecond))
 			{
 				if (allStatePassed)
 				{
