@@ -18,8 +18,7 @@ namespace DaltaFen.Foundation.Common.Storage
         {
             // Only reached when the main file exists, since the base class returns a new empty
             // container otherwise.
-            var data = DataContractSerializationHelper.DataContractDeserialize<StorageData<TObject>>(fs.ReadAllText(fileName));
-            return data;
+            return DataContractSerializationHelper.DataContractDeserialize<StorageData<TObject>>(fs.ReadAllText(fileName));
         }
 
         /// <summary>

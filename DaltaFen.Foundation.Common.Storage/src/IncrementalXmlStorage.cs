@@ -86,11 +86,7 @@ namespace DaltaFen.Foundation.Common.Storage
                 var xmlDocument = new XmlDocument();
                 xmlDocument.LoadXml(xml);
                 var storedEntities = xmlDocument.DocumentElement.SelectNodes(StoredEntityTagName).OfType<XmlElement>();
-                return storedEntities.Select(x =>
-                                                 {
-                                                     var result = this.serializer.Deserialize(x.InnerXml);
-                                                     return result;
-                                                 }).ToDictionary(x => x.Id, x => x.Entity);
+                return storedEntities.Select(x => this.serializer.Deserialize(x.InnerXml)).ToDictionary(x => x.Id, x => x.Entity);
             }
         }
 
@@ -154,9 +150,9 @@ namespace DaltaFen.Foundation.Common.Storage
         {
             using (var strm = this.fileSystem.OpenWrite(this.filePath, false))
             {
-                foreach (var obj in objects)
+                foreach (var entry in objects)
                 {
-                    WriteEntity(strm, obj.Key, obj.Value);
+                    WriteEntity(strm, entry.Key, entry.Value);
                 }
             }
         }
