@@ -14,16 +14,16 @@ namespace DaltaFen.ServiceBroker
 
         public ProxyFactory()
         {
-            var interfaceName = "CastleGenerated.DynamicProxies";
-            var implementationName = "CastleGenerated.DynamicProxies.Module";
+            var assemblyName = "CastleGenerated.DynamicProxies";
+            var modulePath = "CastleGenerated.DynamicProxies.Module";
 
             var proxyBuilder = new DefaultProxyBuilder(new ModuleScope(
                                                            false,
                                                            false,
-                                                           interfaceName,
-                                                           implementationName,
-                                                           interfaceName + ".Weak",
-                                                           implementationName + ".Weak"));
+                                                           assemblyName,
+                                                           modulePath,
+                                                           assemblyName + ".Weak",
+                                                           modulePath + ".Weak"));
 
             generator = new ProxyGenerator(proxyBuilder);
         }
@@ -120,13 +120,13 @@ namespace DaltaFen.ServiceBroker
                                     {
                                         lock (syncObj)
                                         {
-                                            IList<Delegate> map;
+                                            IList<Delegate> eventHandlers;
                                             Delegate[] handlers;
 
                                             lock (this.map)
                                             {
-                                                if (!this.map.TryGetValue(eventName, out map)) return;
-                                                handlers = map.ToArray();
+                                                if (!this.map.TryGetValue(eventName, out eventHandlers)) return;
+                                                handlers = eventHandlers.ToArray();
                                             }
 
                                             foreach (var del in handlers)
@@ -151,13 +151,13 @@ namespace DaltaFen.ServiceBroker
 
                 var paramsArray = Expression.NewArrayInit(typeof (object), convertedParameters);
 
-                var arg1 = Expression.Constant(evt.Name);
+                var eventNameExpression = Expression.Constant(evt.Name);
 
                 var handlerConstantExpression = Expression.Constant(target);
 
                 var methodCallExpression = Expression.Call(handlerConstantExpression,
                                                            target.GetType().GetMethod("Invoke"),
-                                                           arg1, paramsArray);
+                                                           eventNameExpression, paramsArray);
 
                 var lambdaExpression = Expression.Lambda(handlerType, methodCallExpression, parameters);
 

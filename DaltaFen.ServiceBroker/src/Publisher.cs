@@ -26,7 +26,7 @@ namespace DaltaFen.ServiceBroker
         private BusAddress address;
 
         private string serviceBrokerVersion;
-        private readonly ProxyFactory facoty = new ProxyFactory();
+        private readonly ProxyFactory factory = new ProxyFactory();
         private readonly IDictionary<ServiceAddress, object> cache = new Dictionary<ServiceAddress, object>();
 
         public event ChangeAvailabilityDelegate OnChangingAvailability = p => { };
@@ -44,7 +44,7 @@ namespace DaltaFen.ServiceBroker
                 try
                 {
                     serviceBroker.OnServiceInterestChanged -= ServiceBrokerOnServiceInterestChanged;
-                    serviceBroker.OnEntryUpdated -= kernel_OnServiceChanged;
+                    serviceBroker.OnEntryUpdated -= ServiceBrokerOnEntryUpdated;
 
                     serviceBroker.DeleteEntry(serviceInfo);
                 }
@@ -99,7 +99,7 @@ namespace DaltaFen.ServiceBroker
                 serviceBroker = AquireServiceBroker(bus);
                 serviceInfo = serviceBroker.CreateEntry(this.address);
                 serviceBroker.OnServiceInterestChanged += ServiceBrokerOnServiceInterestChanged;
-                serviceBroker.OnEntryUpdated += kernel_OnServiceChanged;
+                serviceBroker.OnEntryUpdated += ServiceBrokerOnEntryUpdated;
 
                 serviceBroker.UpdateEntry(serviceInfo, this.serviceEntry);
             }
@@ -120,11 +120,11 @@ namespace DaltaFen.ServiceBroker
 
             var proxy = bus.GetObject<T>(busName, new ObjectPath(path));
 
-            var timed = facoty.Create(proxy, syncObj);
+            var interceptedProxy = factory.Create(proxy, syncObj);
 
-            cache[address] = timed;
+            cache[address] = interceptedProxy;
 
-            return timed;
+            return interceptedProxy;
         }
 
         public T GetService<T>(BusAddress address) where T : class
@@ -232,13 +232,11 @@ namespace DaltaFen.ServiceBroker
 
         private IServiceBroker AquireServiceBroker(Connection connection)
         {
-            var serviceBroker = connection.GetObject<IServiceBroker>(
+            return connection.GetObject<IServiceBroker>(
                 "DaltaFen.ServiceBroker", new ObjectPath("/DaltaFen/ServiceBroker"));
-
-            return serviceBroker;
         }
 
-        private void kernel_OnServiceChanged(int id)
+        private void ServiceBrokerOnEntryUpdated(int id)
         {
             if (id == serviceInfo.Id)
             {
