@@ -25,7 +25,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.NetworkIndicator
 
 		public IcmpPacket(int pingBytes)
 		{
-			type = 8;
+			type = IcmpEcho;
 			subCode = 0;
 			checkSum = 0;
 			identifier = 45;
