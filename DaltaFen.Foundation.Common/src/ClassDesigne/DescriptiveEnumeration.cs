@@ -113,13 +113,13 @@ namespace DaltaFen.Foundation.Common.ClassDesigne
 		/// <returns>Член перечисления по атрибуту Value</returns>
 		public static TEnumType GetMemberByStringValue(string value)
 		{
-			TEnumType p = Fields.SingleOrDefault(x => x.Value.ToString().Equals(value));
-			if (p == null)
+			TEnumType member = Fields.SingleOrDefault(x => x.Value.ToString().Equals(value));
+			if (member == null)
 			{
 				throw new ArgumentException("No member exists with value " + value, "value");
 			}
 
-			return p;
+			return member;
 		}
 		#endregion
 

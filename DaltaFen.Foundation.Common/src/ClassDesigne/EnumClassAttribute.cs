@@ -42,24 +42,24 @@ namespace DaltaFen.Foundation.Common.ClassDesigne
 			}
 		}
 
-		private static bool AreEqual(object p1, object p2)
+		private static bool AreEqual(object first, object second)
 		{
-			if(p1 == null && p2 == null)
+			if(first == null && second == null)
 			{
 				return true;
 			}
 
-			if(p1 == null || p2 == null)
+			if(first == null || second == null)
 			{
 				return false;
 			}
 
-			if(p1.GetType() != p2.GetType())
+			if(first.GetType() != second.GetType())
 			{
 				return false;
 			}
 
-			return p1.Equals(p2);
+			return first.Equals(second);
 		}
 	}
 }

@@ -26,16 +26,16 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 				new CreateApplicationFoldersCommand().Execute(serviceContext);
 
 				// список аргументов для дочерних процессов (если они запускаются)
-				var xargs = ProcessArguments(args);
+				var childArguments = ProcessArguments(args);
 
 				// не был передан аргумент запуска дочерних доменов => необходимо запустить 
 				if (!args.Contains(MarkerArgument))
 				{
-					return StartDomainWithChangedConfigPath(serviceContext, xargs);
+					return StartDomainWithChangedConfigPath(serviceContext, childArguments);
 				}
 
 				DaltaFenServiceBootstrapper.Run(
-					() => mainFunc.Invoke(xargs.ToArray()),
+					() => mainFunc.Invoke(childArguments.ToArray()),
 					serviceContext);
 				return 0;
 			}
@@ -47,10 +47,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 			}
 		}
 
-		private static int StartDomainWithChangedConfigPath(IDaltaFenServiceContext appToken, List<string> xargs)
+		private static int StartDomainWithChangedConfigPath(IDaltaFenServiceContext serviceContext, List<string> childArguments)
 		{
 			// путь до конфигурационного файла в конечной папке
-			string newConfigPath = GetConfigFilePath(appToken);
+			string newConfigPath = GetConfigFilePath(serviceContext);
 
 			// создание дочернего домена
 			string mainDomainName = Assembly.GetExecutingAssembly().GetName().Name + ".MainDomain";
@@ -59,14 +59,14 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 
 			AppDomain mainCaseDomain = AppDomain.CreateDomain(mainDomainName, evidence, setup);
 
-			xargs.Add(MarkerArgument);
+			childArguments.Add(MarkerArgument);
 
 			return mainCaseDomain.ExecuteAssembly(
 				Assembly.GetEntryAssembly().Location,
-				evidence, xargs.ToArray());
+				evidence, childArguments.ToArray());
 		}
 
-		private static string GetConfigFilePath(IDaltaFenServiceContext appToken)
+		private static string GetConfigFilePath(IDaltaFenServiceContext serviceContext)
 		{
 			if (!File.Exists(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile))
 				throw new ApplicationException("Application configuration file is missing");
@@ -74,7 +74,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 			string configFileName = Path.GetFileName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 
 			// путь к конфигурационному файлу
-			var newConfigPath = Path.Combine(appToken.ServiceSettingsPath, configFileName);
+			var newConfigPath = Path.Combine(serviceContext.ServiceSettingsPath, configFileName);
 
 			// если файл не существует - копируем
 			if (!File.Exists(newConfigPath))

@@ -219,13 +219,13 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 				return absoluteFilePath;
 			}
 
-			string newPath = "/";
+			string separator = "/";
 			string finalPath = String.Empty;
 			for (int i = sameCounter; i < firstPathParts.Length; i++)
 			{
 				if (i > sameCounter)
 				{
-					finalPath += newPath;
+					finalPath += separator;
 				}
 				finalPath += "..";
 			}
@@ -233,7 +233,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 			{
 				if (!String.IsNullOrEmpty(finalPath))
 				{
-					finalPath += newPath;
+					finalPath += separator;
 				}
 				finalPath += secondPathParts[i];
 			}

@@ -131,9 +131,9 @@ namespace DaltaFen.Foundation.Common.Infrastructure
 		private string[] ReadValuesFromKey(RegistryKey key)
 		{
 			var list = new List<string>();
-			foreach (var rvName in key.GetValueNames())
+			foreach (var valueName in key.GetValueNames())
 			{
-				var value = key.GetValue(rvName);
+				var value = key.GetValue(valueName);
 				if (value is string)
 				{
 					list.Add((string)value);

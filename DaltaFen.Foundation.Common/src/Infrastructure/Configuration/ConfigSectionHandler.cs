@@ -41,12 +41,12 @@ namespace DaltaFen.Foundation.Common.Infrastructure.Configuration
 
         private static XmlAttributeOverrides GetTypeToXmlMapping(Type type, string xmlTypeName)
         {
-            var xas = new XmlAttributeOverrides();
+            var overrides = new XmlAttributeOverrides();
             // Only an XmlType override is added, so member mappings and other attributes declared
             // on T stay in effect.
-            var xa = new XmlAttributes { XmlType = new XmlTypeAttribute(xmlTypeName) };
-            xas.Add(type, xa);
-            return xas;
+            var attributes = new XmlAttributes { XmlType = new XmlTypeAttribute(xmlTypeName) };
+            overrides.Add(type, attributes);
+            return overrides;
         }
     }
 }

@@ -112,13 +112,13 @@ namespace DaltaFen.Foundation.Common.Infrastructure.DocumentProcessing
             where TInfo: IDocumentTemplateInfo<TDocument>
         {
             string documentContent = documentTemplate.TemplateContent;
-            foreach (var kvp in placeholders)
+            foreach (var placeholder in placeholders)
             {
                 // Every occurrence is replaced, in the dictionary's enumeration order. For
                 // example, the pair Total → 12.50 turns each "${Total}" into "12.50". A
                 // placeholder that has no key stays in the text. A value that contains "${X}" is
                 // expanded only if X is replaced after it.
-                documentContent = documentContent.Replace("${" + kvp.Key + "}", kvp.Value);
+                documentContent = documentContent.Replace("${" + placeholder.Key + "}", placeholder.Value);
             }
 
             // The filled text is passed to the template info's Process, which produces the

@@ -55,7 +55,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
         /// </param>
         public PropertyPoller(PropertyPollerSettings pollerSettings, PropertyValueChangedHandler handler)
             :
-                this(pollerSettings, handler, b => { })
+                this(pollerSettings, handler, exception => { })
         {
         }
 
@@ -225,7 +225,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
         /// <summary>
         /// Метод, выполняет бросок события изменения значения свойства.
         /// </summary>
-        private void RaisePropertyValueChangedEvent(object val)
+        private void RaisePropertyValueChangedEvent(object newValue)
         {
             object previousValue = oldValue;
 
@@ -233,12 +233,12 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling
             {
                 Action action = () => OnPropertyValueChanged(this,
                                                              new SimpleEvent(settings.Target, settings.Property,
-                                                                             previousValue, val));
+                                                                             previousValue, newValue));
                 action.BeginInvoke(null, null);
             }
             else
             {
-                OnPropertyValueChanged(this, new SimpleEvent(settings.Target, settings.Property, oldValue, val));
+                OnPropertyValueChanged(this, new SimpleEvent(settings.Target, settings.Property, oldValue, newValue));
             }
         }
 

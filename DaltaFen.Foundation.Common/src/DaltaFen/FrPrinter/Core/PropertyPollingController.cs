@@ -79,28 +79,28 @@ namespace DaltaFen.FrPrinter.Core
         }
 
         /// <summary>
-        /// Looks up a public method by name on the runtime type of obj and binds it to that same
-        /// instance, so the handler runs as an instance method of obj.
+        /// Looks up a public method by name on the runtime type of eventHandler and binds it to that same
+        /// instance, so the handler runs as an instance method of eventHandler.
         /// </summary>
-        private PropertyValueChangedHandler GetHandler(object obj, string name)
+        private PropertyValueChangedHandler GetHandler(object eventHandler, string name)
         {
-            if (obj.GetType().GetMethod(name) == null)
+            if (eventHandler.GetType().GetMethod(name) == null)
             {
-                throw new Exception(string.Format("Method '{0}' in type '{1}' not foun", name, obj.GetType()));
+                throw new Exception(string.Format("Method '{0}' in type '{1}' not foun", name, eventHandler.GetType()));
             }
 
-            var methodInfo = obj.GetType().GetMethod(name);
+            var methodInfo = eventHandler.GetType().GetMethod(name);
 
-            Delegate handler = Delegate.CreateDelegate(typeof(PropertyValueChangedHandler), obj,
+            PropertyValueChangedHandler handler = Delegate.CreateDelegate(typeof(PropertyValueChangedHandler), eventHandler,
                 methodInfo) as PropertyValueChangedHandler;
 
             if (handler == null)
             {
                 throw new Exception(string.Format("Unable to create an event handler from method '{0}' of type '{1}'",
-                    name, obj.GetType()));
+                    name, eventHandler.GetType()));
             }
 
-            return (PropertyValueChangedHandler)handler;
+            return handler;
         }
 
         public void StartAll()

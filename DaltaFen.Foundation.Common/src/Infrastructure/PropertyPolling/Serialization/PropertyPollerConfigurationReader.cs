@@ -47,18 +47,18 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
                 bool isFirstElement = true;
 
-                foreach(string s in requiredElementCheckResults)
+                foreach(string elementName in requiredElementCheckResults)
                 {
                     if(isFirstElement)
                     {
-                        message.AppendFormat("'{0}'", s);
+                        message.AppendFormat("'{0}'", elementName);
 
                         isFirstElement = false;
 
                         continue;
                     }
 
-                    message.AppendFormat(", '{0}'", s);
+                    message.AppendFormat(", '{0}'", elementName);
                 }
 
                 message.Append(".");
@@ -76,18 +76,18 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
                 bool isFirstElement = true;
 
-                foreach(var s in identifierCheckResult)
+                foreach(var identifier in identifierCheckResult)
                 {
                     if (isFirstElement)
                     {
-                        message.AppendFormat("'{0}'", s);
+                        message.AppendFormat("'{0}'", identifier);
 
                         isFirstElement = false;
 
                         continue;
                     }
 
-                    message.AppendFormat(", '{0}'", s);
+                    message.AppendFormat(", '{0}'", identifier);
                 }
 
                 message.Append(".");
@@ -184,12 +184,12 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
             {
                 if (node is XmlElement)
                 {
-                    var e = node as XmlElement;
+                    var element = node as XmlElement;
 
-                    if (e.Name != "fromValue" && e.Name != "toValue" && e.Name != "timeout" && e.Name != "handler" &&
-                        e.Name != "asyncHandling" && e.Name != "ignoreErrors")
+                    if (element.Name != "fromValue" && element.Name != "toValue" && element.Name != "timeout" && element.Name != "handler" &&
+                        element.Name != "asyncHandling" && element.Name != "ignoreErrors")
                     {
-                        results.Add(e.Name);
+                        results.Add(element.Name);
                     }
 
                     continue;
@@ -197,11 +197,11 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
                 if (node is XmlAttribute)
                 {
-                    var a = node as XmlAttribute;
+                    var attribute = node as XmlAttribute;
 
-                    if (a.Name != "name")
+                    if (attribute.Name != "name")
                     {
-                        results.Add(a.Name);
+                        results.Add(attribute.Name);
                     }
                 }
             }

@@ -3,7 +3,7 @@
  * into a typed .NET value. A type is found either from a short name such as "int" or "guid" or
  * from a full type name, and otherwise from the default type given to the constructor. The
  * constructors only check the element's attributes. The element is parsed on the first ReadValue
- * call, and the result is cached in obj so that later calls return the same object. The number
+ * call, and the result is cached in cachedValue so that later calls return the same object. The number
  * parsing uses a fixed invariant-style format, so a value reads the same under any current
  * culture.
  */
@@ -78,13 +78,13 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
         /// <summary>
         /// objectType and objectTypeName are resolved from the element's "type" attribute or from
-        /// ValueTypeName. defaultObjectType is used when no type is named. obj holds the cached
+        /// ValueTypeName. defaultObjectType is used when no type is named. cachedValue holds the cached
         /// result, or an UnsetValue until a read succeeds. valueElement is null when values come
         /// through the serializable properties instead.
         /// </summary>
         private Type objectType;
         private Type defaultObjectType;
-        private object obj;
+        private object cachedValue;
         private XmlElement valueElement;
         private string objectTypeName;
         private string valueString;
@@ -94,10 +94,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
         /// </summary>
         public ValueReader()
         {
-            // obj starts as an UnsetValue so that the first ReadValue call parses ValueTypeName
+            // cachedValue starts as an UnsetValue so that the first ReadValue call parses ValueTypeName
             // and ValueString.
             ValueString = null;
-            obj = new UnsetValue();
+            cachedValue = new UnsetValue();
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
             // The default type must be stored before Check runs, because Check skips all attribute
             // rules when a default type exists.
             defaultObjectType = defaultType;
-            obj = new UnsetValue();
+            cachedValue = new UnsetValue();
 
             // The element is only validated here. Its type and text are read later, in ReadValue.
             this.valueElement = valueElement;
@@ -209,9 +209,9 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
         {
             // The cache is tested through the marker type, because a cached value may itself be
             // null, for example a string element with no text.
-            if (!(obj is UnsetValue))
+            if (!(cachedValue is UnsetValue))
             {
-                return obj;
+                return cachedValue;
             }
 
             // The group separator is empty and the decimal separator is ".", so for example "2.5"
@@ -242,17 +242,17 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
             if (objectType == typeof(string))
             {
-                return obj = localValueString;
+                return cachedValue = localValueString;
             }
 
             if (objectType == typeof(byte))
             {
-                return obj = byte.Parse(localValueString, numberFormatInfo);
+                return cachedValue = byte.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(int))
             {
-                return obj = int.Parse(localValueString, numberFormatInfo);
+                return cachedValue = int.Parse(localValueString, numberFormatInfo);
             }
 
             // short, long, ushort and ulong have no short names in GetTypeByName. They are reached
@@ -260,71 +260,71 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
             // there.
             if (objectType == typeof(short))
             {
-                return obj = short.Parse(localValueString, numberFormatInfo);
+                return cachedValue = short.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(long))
             {
-                return obj = long.Parse(localValueString, numberFormatInfo);
+                return cachedValue = long.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(uint))
             {
-                return obj = uint.Parse(localValueString, numberFormatInfo);
+                return cachedValue = uint.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(ushort))
             {
-                return obj = ushort.Parse(localValueString, numberFormatInfo);
+                return cachedValue = ushort.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(ulong))
             {
-                return obj = ulong.Parse(localValueString, numberFormatInfo);
+                return cachedValue = ulong.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(Guid))
             {
-                return obj = new Guid(localValueString);
+                return cachedValue = new Guid(localValueString);
             }
 
             if (objectType == typeof(float))
             {
-                return obj = float.Parse(localValueString, numberFormatInfo);
+                return cachedValue = float.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(double))
             {
-                return obj = double.Parse(localValueString, numberFormatInfo);
+                return cachedValue = double.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(decimal))
             {
-                return obj = decimal.Parse(localValueString, numberFormatInfo);
+                return cachedValue = decimal.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(DateTime))
             {
-                return obj = DateTime.Parse(localValueString, numberFormatInfo);
+                return cachedValue = DateTime.Parse(localValueString, numberFormatInfo);
             }
 
             if (objectType == typeof(TimeSpan))
             {
                 // TimeSpan and bool are parsed without the format provider. bool.Parse accepts
                 // "True" or "false" in any letter case.
-                return obj = TimeSpan.Parse(localValueString);
+                return cachedValue = TimeSpan.Parse(localValueString);
             }
 
             if (objectType == typeof(bool))
             {
-                return obj = bool.Parse(localValueString);
+                return cachedValue = bool.Parse(localValueString);
             }
 
             if (objectType.IsEnum)
             {
                 // Enum.Parse is called without ignoreCase, so the member name must match its
                 // letter case exactly.
-                return obj = Enum.Parse(objectType, localValueString);
+                return cachedValue = Enum.Parse(objectType, localValueString);
             }
 
             if (objectType.IsArray)
@@ -343,10 +343,10 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
             // Any other type is built by calling its public constructor that takes one string,
             // passing the raw text.
-            ConstructorInfo info = objectType.GetConstructor(new[] { typeof(string) });
-            if (info != null)
+            ConstructorInfo constructor = objectType.GetConstructor(new[] { typeof(string) });
+            if (constructor != null)
             {
-                return obj = info.Invoke(new object[] { localValueString });
+                return cachedValue = constructor.Invoke(new object[] { localValueString });
             }
 
             throw new Exception("");
