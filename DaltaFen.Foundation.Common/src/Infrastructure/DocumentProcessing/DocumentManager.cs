@@ -95,8 +95,7 @@ namespace DaltaFen.Foundation.Common.Infrastructure.DocumentProcessing
             // before paths are generated.
             TInfo[] documentTemplateInfos = templateInfoGenerator.Generate(documentName).ToArray();
             var pathGenerator = new PathGenerator(context);
-            DocumentSearchInfo<TInfo, TDocument>[] documentInfos = pathGenerator.Generate<TInfo, TDocument>(documentTemplateInfos).ToArray();
-            return documentInfos;
+            return pathGenerator.Generate<TInfo, TDocument>(documentTemplateInfos).ToArray();
         }
 
         private LoadedDocumentTemplateInfo<TInfo, TDocument> LoadDocument<TInfo, TDocument>(DocumentSearchInfo<TInfo, TDocument>[] infos) where TInfo : IDocumentTemplateInfo<TDocument>

@@ -239,32 +239,27 @@ namespace DaltaFen.Foundation.Common.Infrastructure.PropertyPolling.Serializatio
 
                     if (element.Name == "fromValue")
                     {
-                        var valueReader = new ValueReader(element);
-                        ExpectedToChangeFromValueReader = valueReader;
+                        ExpectedToChangeFromValueReader = new ValueReader(element);
                     }
 
                     if (element.Name == "toValue")
                     {
-                        var valueReader = new ValueReader(element);
-                        ExpectedToChangeToValueReader = valueReader;
+                        ExpectedToChangeToValueReader = new ValueReader(element);
                     }
 
                     if(element.Name == "handler")
                     {
-                        var valueReader = new ValueReader(element, typeof (string));
-                        handlerMethodName = valueReader.ReadValue() as string;
+                        handlerMethodName = new ValueReader(element, typeof (string)).ReadValue() as string;
                     }
 
                     if (element.Name == "timeout")
                     {
-                        var valueReader = new ValueReader(element, typeof (int));
-                        TimeoutReader = valueReader;
+                        TimeoutReader = new ValueReader(element, typeof (int));
                     }
 
                     if (element.Name == "asyncHandling")
                     {
-                        var valueReader = new ValueReader(element, typeof (bool));
-                        AsyncEventHandlingReader = valueReader;
+                        AsyncEventHandlingReader = new ValueReader(element, typeof (bool));
                     }
 
                     if (element.Name == "ignoreErrors")
