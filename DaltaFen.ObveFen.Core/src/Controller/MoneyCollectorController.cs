@@ -243,7 +243,7 @@ namespace DaltaFen.ObveFen.Core.Controller
             {
             scheduler = new Scheduler(new ActionPlanner());
 
-            var allList = new DaysOfWeek
+            var everyDay = new DaysOfWeek
             {
                     Monday = true,
                     Tuesday = true,
@@ -254,7 +254,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                     Sunday = true
             };
 
-            scheduler.AddSchedule(new DailySchedule(SendReviseCommand, GetSheduleTime(settings), allList.ToString()));
+            scheduler.AddSchedule(new DailySchedule(SendReviseCommand, GetSheduleTime(settings), everyDay.ToString()));
             }
 
         private DateTime GetSheduleTime(MoneyCollectorControllerSettings moneyCollectorControllerSettings)
@@ -290,7 +290,7 @@ namespace DaltaFen.ObveFen.Core.Controller
             var sendPaymentRequest = new StateDescription(new SendPaymentRequestState(stateMachine, cardAcceptorController, sharedData, sessionManager, settings, serviceContext));
             var waitPaymentResponse = new StateDescription(new WaitPaymentResponseState(stateMachine, cardAcceptorController, sharedData, settings));
             var sendAdjustmentRequest = new StateDescription(new SendAdjustmentRequestState(stateMachine, cardAcceptorController, sessionManager, sharedData));
-            var waitAdjustmentRequest = new StateDescription(new WaitAdjustmentResponseState(stateMachine, cardAcceptorController, sharedData));
+            var waitAdjustmentResponse = new StateDescription(new WaitAdjustmentResponseState(stateMachine, cardAcceptorController, sharedData));
             var adjustmentErrorState = new StateDescription(new AdjustmentErrorState(stateMachine, cardAcceptorController, sharedData, settings));
             var cancelPayment = new StateDescription(new CancelPaymentState(stateMachine, cardAcceptorController, sessionManager, sharedData));
             var retrunMoney = new StateDescription(new ReturnMoneyState(stateMachine, cardAcceptorController, sessionManager, sharedData));
@@ -299,9 +299,9 @@ namespace DaltaFen.ObveFen.Core.Controller
             var waitSrvSubfunctionResponse = new StateDescription(new WaitSubfunctionResponse(stateMachine, cardAcceptorController, sharedData));
             var paymentError = new StateDescription(new EnterPaymentErrorState(stateMachine, cardAcceptorController, sharedData, serviceContext, settings));
             var notAvailable = new StateDescription(new NotAvailableState(stateMachine, sessionManager, cardAcceptorController, sharedData));
-            var printReviseCheck = new StateDescription(new PrintReceiptState(stateMachine, sharedData, printerController));
+            var printReceipt = new StateDescription(new PrintReceiptState(stateMachine, sharedData, printerController));
             var waitCancelTransaction = new StateDescription(new WaitCancelTransactionState(stateMachine, cardAcceptorController, sharedData));
-            var printerReviseCheck = new StateDescription(new PrintReviseCheckState(stateMachine, this.fileSystem, printerController, settings));
+            var printReviseCheck = new StateDescription(new PrintReviseCheckState(stateMachine, this.fileSystem, printerController, settings));
 
             initialState.AddEdge(idle, MoneyCollectorControllerEvents.Initialized, () =>
                 {
@@ -326,10 +326,10 @@ namespace DaltaFen.ObveFen.Core.Controller
             idle.AddEdge(sendSrvSubfunction, MoneyCollectorControllerEvents.SendSubfunction);
             idle.AddEdge(notAvailable, MoneyCollectorControllerEvents.ControllerDisable, () => SetAvailability(false));
             idle.AddEdge(error, MoneyCollectorControllerEvents.InitializeError, () => SetAvailability(false));
-            idle.AddEdge(printerReviseCheck, MoneyCollectorControllerEvents.PrintReviseCheck);
+            idle.AddEdge(printReviseCheck, MoneyCollectorControllerEvents.PrintReviseCheck);
 
-            printerReviseCheck.AddEdge(idle, MoneyCollectorControllerEvents.ReviseCheckPrinted, () => OnReviseChecksPrinted());
-            printerReviseCheck.AddEdge(idle, MoneyCollectorControllerEvents.PrintReviseCheckError, () => OnReviseChecksPrinterError());
+            printReviseCheck.AddEdge(idle, MoneyCollectorControllerEvents.ReviseCheckPrinted, () => OnReviseChecksPrinted());
+            printReviseCheck.AddEdge(idle, MoneyCollectorControllerEvents.PrintReviseCheckError, () => OnReviseChecksPrinterError());
 
             notAvailable.AddEdge(idle, MoneyCollectorControllerEvents.ControllerEnable, () => SetAvailability(true));
             notAvailable.AddEdge(sendSrvSubfunction, MoneyCollectorControllerEvents.SendSubfunction);
@@ -354,7 +354,7 @@ namespace DaltaFen.ObveFen.Core.Controller
 
             sendPaymentRequest.AddEdge(waitPaymentResponse, MoneyCollectorControllerEvents.WaitResponse);
 
-            waitPaymentResponse.AddEdge(printReviseCheck, MoneyCollectorControllerEvents.Finish, OnFinishAuthorize);
+            waitPaymentResponse.AddEdge(printReceipt, MoneyCollectorControllerEvents.Finish, OnFinishAuthorize);
             waitPaymentResponse.AddEdge(waitCancelTransaction, MoneyCollectorControllerEvents.CancelTransaction);
 
             waitCancelTransaction.AddEdge(idle, MoneyCollectorControllerEvents.Finish, () =>
@@ -367,16 +367,16 @@ namespace DaltaFen.ObveFen.Core.Controller
 
             retrunMoney.AddEdge(waitTransactionResponse, MoneyCollectorControllerEvents.WaitResponse);
 
-            sendAdjustmentRequest.AddEdge(waitAdjustmentRequest, MoneyCollectorControllerEvents.WaitResponse);
+            sendAdjustmentRequest.AddEdge(waitAdjustmentResponse, MoneyCollectorControllerEvents.WaitResponse);
             sendAdjustmentRequest.AddEdge(adjustmentErrorState, MoneyCollectorControllerEvents.ErrorAdjustment);
-            waitAdjustmentRequest.AddEdge(idle, MoneyCollectorControllerEvents.Finish, this.OnFinishAdjustment);
-            waitAdjustmentRequest.AddEdge(adjustmentErrorState, MoneyCollectorControllerEvents.ErrorAdjustment);
+            waitAdjustmentResponse.AddEdge(idle, MoneyCollectorControllerEvents.Finish, this.OnFinishAdjustment);
+            waitAdjustmentResponse.AddEdge(adjustmentErrorState, MoneyCollectorControllerEvents.ErrorAdjustment);
 
             adjustmentErrorState.AddEdge(sendAdjustmentRequest, MoneyCollectorControllerEvents.BeginAdjustment);
 
             waitTransactionResponse.AddEdge(idle, MoneyCollectorControllerEvents.Finish, () => CheckKillingZombi());
 
-            printReviseCheck.AddEdge(idle, MoneyCollectorControllerEvents.Idle, () =>
+            printReceipt.AddEdge(idle, MoneyCollectorControllerEvents.Idle, () =>
                 {
                 if (sharedData.WasCanceled)
                     {
@@ -384,7 +384,7 @@ namespace DaltaFen.ObveFen.Core.Controller
                     }
                 });
 
-            printReviseCheck.AddEdge(notAvailable, MoneyCollectorControllerEvents.ControllerDisable, () => SetAvailability(false));
+            printReceipt.AddEdge(notAvailable, MoneyCollectorControllerEvents.ControllerDisable, () => SetAvailability(false));
 
             sendSrvSubfunction.AddEdge(waitSrvSubfunctionResponse, MoneyCollectorControllerEvents.WaitResponse);
             waitSrvSubfunctionResponse.AddEdge(idle, MoneyCollectorControllerEvents.Finish, () => CheckAvailabilityChanged());
@@ -398,11 +398,11 @@ namespace DaltaFen.ObveFen.Core.Controller
 
         private void CheckAvailabilityChanged()
             {
-            bool isAvailabilityChanged = IsControllerAvailable();
+            bool controllerAvailable = IsControllerAvailable();
 
-            if (isAvailable != isAvailabilityChanged)
+            if (isAvailable != controllerAvailable)
                 {
-                SetAvailability(isAvailabilityChanged);
+                SetAvailability(controllerAvailable);
                 }
             }
 
