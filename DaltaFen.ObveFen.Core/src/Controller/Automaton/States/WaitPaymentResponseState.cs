@@ -56,7 +56,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
 
 		void TimerTask(object state)
 		{
-			if (sharedData.CurrentSrvFunction == 0)
+			if (sharedData.CurrentSrvFunction == Core.Protocol.Constants.SrvSubfunction.Empty)
 			{
 				sharedData.CurrentSrvFunction = Core.Protocol.Constants.SrvSubfunction.PinPadTest;
 			}
@@ -70,7 +70,7 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
 
 		public void OnExit()
 		{
-			waitTimeoutTimer.Change(-1, -1);
+			waitTimeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
 		}
 	}
 }
