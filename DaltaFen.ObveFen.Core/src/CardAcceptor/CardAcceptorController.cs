@@ -543,7 +543,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
         private MessageFrame PaymentMessage(Money authorizeSum, string messageIdentifier) {
             MessageFrame message = SimpleMessage(messageIdentifier);
             message.AddTag(new TransactionAmountTag(authorizeSum.amount));
-            message.AddTag(new CurrencyTag(643));
+            message.AddTag(new CurrencyTag((int) Money.CurrencyCodes.RUR));
             return message;
         }
 

@@ -19,7 +19,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 
 		static readonly int ListenerRequestTimeout = 1000;
 
-		public static readonly long MaxOperationNumber = (long) 9999999999;
+		public static readonly long MaxOperationNumber = 9999999999;
 
 		readonly IServerConnection serverConnectiion;
 		readonly int clientId;
@@ -268,7 +268,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 		{
 			var messageFrame = SimpleMessage(messageIdentifier);
 			messageFrame.AddTag(new TransactionAmountTag(authorizeSum.amount));
-			messageFrame.AddTag(new CurrencyTag(643)); // 643 - рубль
+			messageFrame.AddTag(new CurrencyTag((int) Money.CurrencyCodes.RUR)); // 643 - рубль
 			return messageFrame;
 		}
 
@@ -515,8 +515,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 				var rrnPosition = receiptPdsFirst.IndexOf(">RRN:");
 				var rrnBlock = receiptPdsFirst.Substring(rrnPosition);
 				int rrnEnd = rrnBlock.IndexOf("<");
-				var RRN = rrnBlock.Substring(5, rrnEnd - 5);
-				return RRN;
+				return rrnBlock.Substring(5, rrnEnd - 5);
 			}
 			log.Warn("Pds чек не содержит поле 'RRN'");
 
@@ -529,7 +528,7 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor
 			{
 				var sizeBytes = serverConnectiion.Read(2);
 
-				int responseSize = +(sizeBytes[0] << 8) + sizeBytes[1];
+				int responseSize = (sizeBytes[0] << 8) + sizeBytes[1];
 				var data = serverConnectiion.Read(responseSize);
 
 				var fullResponse = new byte[responseSize + 2];
