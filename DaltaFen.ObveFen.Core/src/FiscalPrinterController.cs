@@ -104,13 +104,13 @@ namespace DaltaFen.ObveFen.Core
             PrinterAvailabilityChanged(false);
         }
 
-        private void OnCheckPrinted(SessionIdentifier checkid)
+        private void OnCheckPrinted(SessionIdentifier printedCheckId)
         {
             lock (syncObj)
             {
-                if (checkId == null || checkId != checkid)
+                if (checkId == null || checkId != printedCheckId)
                 {
-                    log.DebugFormat("От принтера получено сообщение об успешной печати [{0}] ожидается [{1}]", checkid, checkId);
+                    log.DebugFormat("От принтера получено сообщение об успешной печати [{0}] ожидается [{1}]", printedCheckId, checkId);
                     return;
                 }
                 checkId = null;

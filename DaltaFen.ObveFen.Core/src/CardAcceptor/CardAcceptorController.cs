@@ -243,9 +243,9 @@ namespace DaltaFen.ObveFen.Core.CardAcceptor {
                     Tag terminalTag = info.TagList.Where(x=> x.GetTagNumber()==TagNumber.TerminalId).First();
                     currentDeviceId = tagFactory.CreateCastomTag(terminalTag).GetStringValue();
                 }
-                catch (Exception exx)
+                catch (Exception exception)
                 {
-                    log.Error("Ошибка получения Id терминала", exx);
+                    log.Error("Ошибка получения Id терминала", exception);
                     OnError(new TransactionInfo
                     {
                         ErrorMessage = "Ошибка получения Id терминала",

@@ -69,8 +69,8 @@ namespace DaltaFen.ObveFen.Core.Controller.Automaton.States
                 log.Debug("Try read file: {0}".F(currentFileName));
 
                 var textReader = new StringReader(fileSystem.ReadAllText(currentFileName));
-                var xs = new XmlSerializer(typeof (SrvSubfunctionInfo));
-                var srvFunctionInfo = (SrvSubfunctionInfo) xs.Deserialize(textReader);
+                var serializer = new XmlSerializer(typeof (SrvSubfunctionInfo));
+                var srvFunctionInfo = (SrvSubfunctionInfo) serializer.Deserialize(textReader);
                 printerController.PrintReviseCheck(srvFunctionInfo);
             }
             catch (System.Exception e)
