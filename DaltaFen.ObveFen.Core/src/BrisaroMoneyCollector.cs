@@ -15,7 +15,6 @@ using DaltaFen.Foundation.CardAcceptorInterface;
 using DaltaFen.ServiceBroker.BusController;
 using DaltaFen.ObveFen.Interface;
 using Property = DaltaFen.Foundation.ServiceInterface.Property;
-using log = LoggingFoundation.LogManager;
 using LoggingFoundation;
 
 namespace DaltaFen.ObveFen.Core
