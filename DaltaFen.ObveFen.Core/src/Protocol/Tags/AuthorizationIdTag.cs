@@ -10,7 +10,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         static readonly int TagDataLength = 6;
 
         public AuthorizationIdTag(string authId)
-            : base((TagNumber)0x000c, GetTagBody(authId, TagDataLength, typeof(AuthorizationIdTag).Name))
+            : base(TagNumber.AuthorizationId, GetTagBody(authId, TagDataLength, typeof(AuthorizationIdTag).Name))
         {
         }
 

@@ -7,7 +7,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         static readonly int TagDataLength = 12;
 
         public AuthorizeRrnTag(string authId)
-            : base((TagNumber)0x0018, GetTagBody(authId, TagDataLength, typeof(AuthorizeRrnTag).Name))
+            : base(TagNumber.AutRRN, GetTagBody(authId, TagDataLength, typeof(AuthorizeRrnTag).Name))
         {
         }
 

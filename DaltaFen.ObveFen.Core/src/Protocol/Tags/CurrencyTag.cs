@@ -32,7 +32,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="currencyCode">Код валюты</param>
         public CurrencyTag(string currencyCode)
-        : base((TagNumber)0x001b, GetTagBody(currencyCode, TagDataLength, typeof(CurrencyTag).Name))
+        : base(TagNumber.Currency, GetTagBody(currencyCode, TagDataLength, typeof(CurrencyTag).Name))
         {
         }
 

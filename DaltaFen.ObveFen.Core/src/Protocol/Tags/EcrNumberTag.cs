@@ -35,7 +35,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="ecrNumber">Номер кассы</param>
         public EcrNumberTag(string ecrNumber)
-            : base((TagNumber)0x0002, GetTagBody(ecrNumber))
+            : base(TagNumber.ECRNumber, GetTagBody(ecrNumber))
         {
         }
 

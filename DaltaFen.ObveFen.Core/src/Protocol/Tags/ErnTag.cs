@@ -33,7 +33,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="opNumber">Код операции</param>
         public ErnTag(string opNumber)
-            : base((TagNumber)0x0003, GetTagBody(opNumber, TagDataLength, typeof(ErnTag).Name))
+            : base(TagNumber.ERN, GetTagBody(opNumber, TagDataLength, typeof(ErnTag).Name))
         {
         }
 

@@ -12,7 +12,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="codeType">Код типа процесса обработки карт</param>
         public InputCodeTag(InputCodeType codeType)
-            : base((TagNumber)0x1f00, new[] { (byte)codeType })
+            : base(TagNumber.InputCode, new[] { (byte)codeType })
         {
         }
     }

@@ -11,7 +11,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="message">ASCII-строка, которая будет отображена на обслуживающем дисплее эквайера во время проведения платежа</param>
         public InputDataTag(string message)
-            : base((TagNumber)0x1f01, GetTagBody(message, 0, TagDataLength, typeof(InputDataTag).Name))
+            : base(TagNumber.InputData, GetTagBody(message, 0, TagDataLength, typeof(InputDataTag).Name))
         {
         }
     }

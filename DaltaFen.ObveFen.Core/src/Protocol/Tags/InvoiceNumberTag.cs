@@ -23,7 +23,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="invoiceNumber">Номер чека</param>
         public InvoiceNumberTag(string invoiceNumber)
-            : base((TagNumber)0x000b, GetTagBody(invoiceNumber, 1, TagDataLength, typeof(InvoiceNumberTag).Name))
+            : base(TagNumber.InvoiceNumber, GetTagBody(invoiceNumber, 1, TagDataLength, typeof(InvoiceNumberTag).Name))
         {
         }
 

@@ -13,7 +13,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         }
 
         public LanguageTag(string lenguage)
-            : base((TagNumber)0x001c, GetTagBody(lenguage))
+            : base(TagNumber.Language, GetTagBody(lenguage))
         {
         }
 

@@ -23,7 +23,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="messageId">Идентификатор запроса</param>
         public MessageIdTag(string messageId)
-            : base((TagNumber)0x0001, GetTagBody(messageId))
+            : base(TagNumber.MessageId, GetTagBody(messageId))
         {
         }
 
