@@ -42,7 +42,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter
                     log.Warn("Заявленная длина тега Pds чека выходит за пределы массива. Индекс: {0}, Код Pds тэга: {1}, длина тэга: {2}, общая длина данных: {3}"
                         .F(i, code, commandDataLength, data.Length));
 
-                    if (code == 4)
+                    if (code == (byte)PdsCommandCode.Tail)
                     {
                         commandList.Add(new Commands.TailCommand());
                     }

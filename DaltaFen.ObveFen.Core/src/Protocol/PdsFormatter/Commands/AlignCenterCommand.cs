@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class AlignCenterCommand : PdsCommand
     {
         public AlignCenterCommand()
-            : base(0x12, new byte[0]) //18
+            : base((byte)PdsCommandCode.AlignCenter, new byte[0])
         {
         }
 

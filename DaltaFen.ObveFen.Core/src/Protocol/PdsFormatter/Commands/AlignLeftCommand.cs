@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class AlignLeftCommand : PdsCommand
     {
         public AlignLeftCommand()
-            : base(0x11, new byte[0]) //17
+            : base((byte)PdsCommandCode.AlignLeft, new byte[0])
         {
         }
 

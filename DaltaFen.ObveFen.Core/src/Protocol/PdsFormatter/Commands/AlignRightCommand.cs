@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class AlignRightCommand : PdsCommand
     {
         public AlignRightCommand() :
-            base(0x13, new byte[0]) //19
+            base((byte)PdsCommandCode.AlignRight, new byte[0])
         {
         }
 

@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class CutPaperCommand : PdsCommand
     {
         public CutPaperCommand(byte value)
-            : base(0x18, new[] {value}) //24
+            : base((byte)PdsCommandCode.CutPaper, new[] {value})
         {
         }
 

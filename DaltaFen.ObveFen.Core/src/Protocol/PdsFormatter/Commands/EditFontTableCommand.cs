@@ -6,7 +6,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class EditFontTableCommand : PdsCommand
     {
         public EditFontTableCommand(string fontId, string fontPath)
-            : base(0x0E, Encoding.ASCII.GetBytes(fontId + Encoding.ASCII.GetString(new byte[1]) + fontPath)) //14
+            : base((byte)PdsCommandCode.EditFontTable, Encoding.ASCII.GetBytes(fontId + Encoding.ASCII.GetString(new byte[1]) + fontPath))
         {
         }
 

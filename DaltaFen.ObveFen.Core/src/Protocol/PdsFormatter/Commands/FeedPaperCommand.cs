@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class FeedPaperCommand : PdsCommand
     {
         public FeedPaperCommand()
-            : base(0x0C, new byte[0]) //12
+            : base((byte)PdsCommandCode.Feed, new byte[0])
         {
         }
 

@@ -5,7 +5,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class PrintTextCommand : PdsCommand
     {
         public PrintTextCommand(string text)
-            : base(0x0D, Encoding.GetEncoding(1251).GetBytes(text)) //13
+            : base((byte)PdsCommandCode.Text, Encoding.GetEncoding(1251).GetBytes(text))
         {
         }
 

@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class SetContrastCommand : PdsCommand
     {
         public SetContrastCommand(byte contrast)
-            : base(0x0B, new[] {contrast}) //11
+            : base((byte)PdsCommandCode.Contrast, new[] {contrast})
         {
         }
 

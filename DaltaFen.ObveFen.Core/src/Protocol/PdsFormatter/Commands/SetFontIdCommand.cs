@@ -5,7 +5,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class SetFontIdCommand : PdsCommand
     {
         public SetFontIdCommand(string font) :
-            base(0x1A, Encoding.ASCII.GetBytes(font)) //26
+            base((byte)PdsCommandCode.SetFontIdNumber, Encoding.ASCII.GetBytes(font))
         {
         }
 

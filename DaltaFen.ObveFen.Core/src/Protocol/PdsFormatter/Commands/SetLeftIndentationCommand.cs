@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class SetLeftIndentationCommand : PdsCommand
     {
         public SetLeftIndentationCommand(byte value) :
-            base(0x14, new[] {value}) //20
+            base((byte)PdsCommandCode.SetLeftIndentation, new[] {value})
         {
         }
 

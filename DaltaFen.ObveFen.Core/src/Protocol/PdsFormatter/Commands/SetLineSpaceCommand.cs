@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class SetLineSpaceCommand : PdsCommand
     {
         public SetLineSpaceCommand(byte space) :
-            base(0x1E, new[] {space}) //30
+            base((byte)PdsCommandCode.SetLineSpace, new[] {space})
         {
         }
 

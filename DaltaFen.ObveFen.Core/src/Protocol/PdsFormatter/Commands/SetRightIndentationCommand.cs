@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class SetRightIndentationCommand : PdsCommand
     {
         public SetRightIndentationCommand(byte value) :
-            base(0x15, new[] {value}) //21
+            base((byte)PdsCommandCode.SetRightIndentation, new[] {value})
         {
         }
 

@@ -3,7 +3,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter.Commands
     public class TailCommand : PdsCommand
     {
         public TailCommand()
-            : base(0x04, new byte[0]) //4
+            : base((byte)PdsCommandCode.Tail, new byte[0])
         {
         }
 
