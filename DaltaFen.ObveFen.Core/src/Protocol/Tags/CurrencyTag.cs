@@ -21,9 +21,9 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// <summary>
         /// Создает экземпляр класса <see cref="CurrencyTag" />.
         /// </summary>
-        /// <param name="ecrNumber">Код валюты</param>
-        public CurrencyTag(int ecrNumber)
-            : this(GetTagNumber(ecrNumber))
+        /// <param name="currencyCode">Код валюты</param>
+        public CurrencyTag(int currencyCode)
+            : this(FormatCurrencyCode(currencyCode))
         {
         }
 
@@ -41,7 +41,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="currencyCode">Код валюты</param>
         /// <returns>Тэг</returns>
-        private static string GetTagNumber(int currencyCode)
+        private static string FormatCurrencyCode(int currencyCode)
         {
             string stringCode = currencyCode.ToString();
             if (stringCode.Length < TagDataLength)

@@ -26,7 +26,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="ecrNumber">Номер кассы</param>
         public EcrNumberTag(long ecrNumber)
-            : this(GetTagNumber(ecrNumber))
+            : this(FormatEcrNumber(ecrNumber))
         {
         }
 
@@ -44,7 +44,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="ecrNumber">Номер кассы</param>
         /// <returns>Тэг</returns>
-        private static string GetTagNumber(long ecrNumber)
+        private static string FormatEcrNumber(long ecrNumber)
         {
             string stringOpNumber = ecrNumber.ToString();
             return stringOpNumber;
@@ -53,15 +53,15 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// <summary>
         /// Проверка на длину данных
         /// </summary>
-        /// <param name="messageId">Массив данных для проверки</param>
+        /// <param name="ecrNumber">Массив данных для проверки</param>
         /// <returns>Данные тэга</returns>
-        private static byte[] GetTagBody(string messageId)
+        private static byte[] GetTagBody(string ecrNumber)
         {
-            if (messageId.Length > MaxTagDataLength)
+            if (ecrNumber.Length > MaxTagDataLength)
             {
-                throw new ArgumentException(string.Format("Длина данных тэга MessageTag должна быть в пределах 10 байт. Было {0} байт", messageId.Length));
+                throw new ArgumentException(string.Format("Длина данных тэга MessageTag должна быть в пределах 10 байт. Было {0} байт", ecrNumber.Length));
             }
-            return Encoding.ASCII.GetBytes(messageId);
+            return Encoding.ASCII.GetBytes(ecrNumber);
         }
 
         public long GetEcrNumber()

@@ -24,7 +24,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="opNumber">Код операции</param>
         public ErnTag(long opNumber)
-            : this(GetTagNumber(opNumber))
+            : this(FormatOperationNumber(opNumber))
         {
         }
 
@@ -42,7 +42,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// </summary>
         /// <param name="opNumber"> Код операции</param>
         /// <returns>Тэг</returns>
-        private static string GetTagNumber(long opNumber)
+        private static string FormatOperationNumber(long opNumber)
         {
             string stringOpNumber = opNumber.ToString();
             for (int i = TagDataLength - stringOpNumber.Length; i > 0; --i)
