@@ -340,8 +340,7 @@ namespace DaltaFen.ObveFen.Core.Protocol
                 return new Money();
             }
             TransactionAmountTag amountTag = new TransactionAmountTag(tag);
-            Money m = new Money(Money.CurrencyCodes.RUR, amountTag.GetAmount());
-            return m;
+            return new Money(Money.CurrencyCodes.RUR, amountTag.GetAmount());
         }
         public long GetReceiptNumber()
         {

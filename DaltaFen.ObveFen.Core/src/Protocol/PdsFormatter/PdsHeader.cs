@@ -49,7 +49,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.PdsFormatter
             var sigArray = new byte[SignatureLength];
             Array.Copy(headerData, 0, sigArray, 0, sigArray.Length);
 
-            var verArray = new byte[(int) headerData[3]];
+            var verArray = new byte[headerData[3]];
             Array.Copy(headerData, 4, verArray, 0, verArray.Length);
 
             return new PdsHeader(sigArray, verArray);

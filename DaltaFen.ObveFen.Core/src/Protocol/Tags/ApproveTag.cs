@@ -12,9 +12,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
 
         public string GetResponseCode()
         {
-            byte[] val = GetTagBody();
-            string code = Encoding.ASCII.GetString(val);
-            return code;
+            return Encoding.ASCII.GetString(GetTagBody());
         }
         public override string GetStringValue()
         {

@@ -46,8 +46,7 @@ namespace DaltaFen.ObveFen.Core.Protocol.Tags
         /// <returns>Тэг</returns>
         private static string FormatEcrNumber(long ecrNumber)
         {
-            string stringOpNumber = ecrNumber.ToString();
-            return stringOpNumber;
+            return ecrNumber.ToString();
         }
 
         /// <summary>
