@@ -349,8 +349,8 @@ namespace DaltaFen.ObveFen.Core.Protocol
             {
                 return -1;
             }
-            InvoiceNumberTag num = new InvoiceNumberTag(tag);
-            return num.GetInvoiceNumber();
+            InvoiceNumberTag invoiceNumberTag = new InvoiceNumberTag(tag);
+            return invoiceNumberTag.GetInvoiceNumber();
         }
 
         public  TransactionResult CheckResponseCode(ITagFactory tagFactory)
@@ -432,12 +432,12 @@ namespace DaltaFen.ObveFen.Core.Protocol
         /// <returns>Строковое значение тэга, если такой имеется, иначе пустая строка</returns>
         public string GetStringTagParameter(ITagFactory tagFactory, TagNumber tagNumber)
         {
-            Tag t = GetTag(tagNumber);
-            if (t == null)
+            Tag tag = GetTag(tagNumber);
+            if (tag == null)
             {
                 return string.Empty;
             }
-            Tag castomTag = tagFactory.CreateCastomTag(t);
+            Tag castomTag = tagFactory.CreateCastomTag(tag);
             return castomTag.GetStringValue();
         }
 
